@@ -1,0 +1,7 @@
+namespace Quaretix.ValleTra.MicroCore
+{
+  public struct LangDependantData
+  {
+    public LanguageDependantAttributes LanguageDependant;
+  }
+}

@@ -1,0 +1,24 @@
+using System.Data.SqlClient;
+// Pouziti globalnich atributu
+using Quaretix.Interfaces;
+
+namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
+	/// <summary>
+	/// Prace s uzivatelskimi ucty.
+	/// </summary>
+	/// <remarks>
+	/// This object represents the properties and methods of a AccountRequestsTable.
+	/// 
+	/// <para>
+	/// Prace s tabulkou uzivatelskych ucty. Muzou to byt jak ucty pracovniku,
+	/// tak ucty zakazniku nebo jinych typu entit v tomto systemu.
+	/// </para>
+	/// </remarks>
+	public class AccountRequestsModule : BaseModule {
+        /// <summary>
+        /// iniciacizace
+        /// </summary>
+        /// <param name="inMicroModule"></param>
+        public AccountRequestsModule(MicroCoreModule inMicroModule) : base (inMicroModule) {}
+	}
+}

@@ -1,0 +1,16 @@
+namespace Quaretix.ValleTra.MicroCore
+{
+	public class AccountGroupsModule:BaseModule
+	{
+		public AccountGroupsModule(MicroCoreModule inMicroCoreModule)
+			: base(inMicroCoreModule)
+		{
+		}
+
+		public void ReleaseSubModuls() {
+			return;
+		}
+		
+	}
+
+}
