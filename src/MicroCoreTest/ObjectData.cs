@@ -1,11 +1,13 @@
 using System;
-using Quaretix.ValleTra.MicroCore.BasicObjects;
 
 namespace Quaretix.ValleTra.MicroCore
 {
 	[Serializable]
 	public class BaseAttributes
 	{
+		// The value that marks an unset number; stored as NULL (see BaseModule.SetSqlValue)
+		public const int NULL_VALUE = Quaretix.ValleTra.DatabaseLayer.DBEngine.INT_NULL_VALUE;
+
 		public virtual bool IsLongPrimaryKey { get { return false; } }
 
 		public virtual int GetPrimaryKey()

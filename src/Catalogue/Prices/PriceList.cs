@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Quaretix.ValleTra.MicroCore.AttributeLayer;
 
 namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
 {

@@ -1,5 +1,4 @@
 using System;
-using Quaretix.ValleTra.MicroCore.AttributeLayer;
 
 namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
 {

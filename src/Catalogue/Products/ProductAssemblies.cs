@@ -7,7 +7,6 @@ using Quaretix.ValleTra.MicroCore.Catalogue.Products.Components;
 using Quaretix.ValleTra.MicroCore.Users;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
 using Quaretix.ValleTra.MicroCore.Users.Logging;
-using Quaretix.ValleTra.MicroCore.AttributeLayer;
 
 using Quaretix.ValleTra.Misc.Logging;
 

@@ -3,7 +3,6 @@ using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Catalogue.Products.Components;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
 using Quaretix.ValleTra.MicroCore.Users.Logging;
-using Quaretix.ValleTra.MicroCore.AttributeLayer;
 
 namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Data;
-using Quaretix.ValleTra.ErrorHandling;
-using Quaretix.ValleTra.Misc.Common.Parser;
-using Quaretix.ValleTra.Misc.Common.Utils;
-using Quaretix.ValleTra.Localization;
 using Quaretix.ValleTra.Misc.Cache;
 using IE = Quaretix.ValleTra.Misc.Cache.ItemExpiration;
 

@@ -1,9 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using Quaretix.ValleTra.ErrorHandling;
-using Quaretix.ValleTra.Misc.Common.Parser;
-using Quaretix.ValleTra.Misc.Common.Utils;
-using Quaretix.ValleTra.Localization;
 
 namespace Quaretix.ValleTra.MicroCore
 {

@@ -6,14 +6,11 @@ using System.Text;
 using Quaretix.ValleTra.MicroCore.Bases;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
 using Quaretix.ValleTra.MicroCore.Users.Subjects;
-using Quaretix.ValleTra.MicroCore.Users.Rights.RightsConstants;
 
 using Quaretix.ValleTra.Misc;
 using Quaretix.ValleTra.Misc.Cache;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.DatabaseLayer;
-using Quaretix.ValleTra.DynamicSQL;
-using CacheManager;
 
 namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 {
@@ -116,7 +113,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 	#endregion AccountData
 	#region AccountModule
 
-	public class AccountModule : Quaretix.ValleTra.MicroCore.Bases.ISObjectModule
+	public partial class AccountModule : Quaretix.ValleTra.MicroCore.Bases.ISObjectModule
 	{
 		#region CONSTRUCTOR
 

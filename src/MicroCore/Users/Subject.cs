@@ -3,16 +3,12 @@ using System.Data;
 using System.Data.SqlClient;
 
 using Quaretix.ValleTra.DatabaseLayer;
-using Quaretix.ValleTra.DynamicSQL;
 
 using Quaretix.ValleTra.Misc;
 using Quaretix.ValleTra.Misc.Logging;
-using Quaretix.ValleTra.Misc.Crypto;
 using Quaretix.ValleTra.MicroCore.Bases;
 using Quaretix.ValleTra.MicroCore.Users.Accounts;
-using Quaretix.ValleTra.MicroCore.Users.Contacts;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
-using Quaretix.ValleTra.MicroCore.Users.Rights.RightsConstants;
 
 namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 {

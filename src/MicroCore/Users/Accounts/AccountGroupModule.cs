@@ -8,11 +8,10 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 	using Quaretix.ValleTra.Misc.Logging;
 	using Quaretix.ValleTra.MicroCore;
 	using Quaretix.ValleTra.MicroCore.Bases;
-	using Quaretix.ValleTra.MicroCore.Bases.List;
 	using Quaretix.ValleTra.MicroCore.Users.Rights;
 	using Quaretix.ValleTra.MicroCore.Users.Logging;
 
-	public class AccountGroupModule : BaseModule
+	public partial class AccountGroupModule : BaseModule
 	{
 		public AccountGroupModule(MicroCoreModule inMicroCoreModule):base(inMicroCoreModule)
 		{

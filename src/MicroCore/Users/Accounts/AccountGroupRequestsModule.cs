@@ -6,8 +6,6 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 	using Quaretix.ValleTra.Misc.Logging;
 	using Quaretix.ValleTra.MicroCore;
 	using Quaretix.ValleTra.MicroCore.Bases;
-	using Quaretix.ValleTra.MicroCore.Market.Currencies;
-	using Quaretix.ValleTra.MicroCore.Bases.List;
 	using Quaretix.ValleTra.MicroCore.Catalogue.Prices;
 	using Quaretix.ValleTra.MicroCore.Users.Rights;
 	using Quaretix.ValleTra.MicroCore.Users.Logging;

@@ -10,7 +10,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 	using Quaretix.ValleTra.MicroCore.Users.Rights;
 	using Quaretix.ValleTra.MicroCore.Users.Logging;
 
-	public class AccountPartnerModule : BaseModule
+	public partial class AccountPartnerModule : BaseModule
 	{
 		public AccountPartnerModule(MicroCoreModule inMicroCoreModule):base(inMicroCoreModule)
 		{

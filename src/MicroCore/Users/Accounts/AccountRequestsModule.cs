@@ -7,11 +7,10 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 	using Quaretix.ValleTra.Misc.Logging;
 	using Quaretix.ValleTra.MicroCore;
 	using Quaretix.ValleTra.MicroCore.Bases;
-	using Quaretix.ValleTra.MicroCore.Bases.List;
 	using Quaretix.ValleTra.MicroCore.Users.Rights;
 	using Quaretix.ValleTra.MicroCore.Users.Logging;
 
-	public class AccountRequestsModule : BaseModule
+	public partial class AccountRequestsModule : BaseModule
 	{
 		public AccountRequestsModule(MicroCoreModule inMicroCoreModule):base(inMicroCoreModule)
 		{

@@ -9,11 +9,10 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// Prace s tabulkou uzivatelskych skupin. 
 	/// </para>
 	/// </remarks>
-	public class AccountGroupModule:AccountModule {
+	public partial class AccountGroupModule {
         /// <summary>
         /// inicializace
         /// </summary>
         /// <param name="inMicroCoreModule"></param>
-        public AccountGroupModule(MicroCoreModule inMicroCoreModule) : base (inMicroCoreModule) {}
     }
 }

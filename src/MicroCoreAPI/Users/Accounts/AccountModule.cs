@@ -1,10 +1,8 @@
 using System.Data.SqlClient;
 // Pouziti systemu cachovani a tabulek.
-using Quaretix.Interfaces;
 using Quaretix.ValleTra.Misc.Cache;
 // Pouziti funkcii pro praci s databazi.
 using Quaretix.ValleTra.DatabaseLayer;
-using LANRALIX.BusinessConfig;
 
 namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// <summary>
@@ -18,14 +16,13 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// tak ucty zakazniku nebo jinych typu entit v tomto systemu.
 	/// </para>
 	/// </remarks>
-	public class AccountModule:BaseModule {
+	public partial class AccountModule {
 
 		#region Konstruktory
 		/// <summary>
 		/// inicializace
 		/// </summary>
 		/// <param name="inMicroCoreModule"></param>
-		public AccountModule(MicroCoreModule inMicroCoreModule):base(inMicroCoreModule) { }
 		#endregion
     }
 }

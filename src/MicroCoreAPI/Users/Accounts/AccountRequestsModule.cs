@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 // Pouziti globalnich atributu
-using Quaretix.Interfaces;
 
 namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// <summary>
@@ -14,11 +13,10 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// tak ucty zakazniku nebo jinych typu entit v tomto systemu.
 	/// </para>
 	/// </remarks>
-	public class AccountRequestsModule : BaseModule {
+	public partial class AccountRequestsModule {
         /// <summary>
         /// iniciacizace
         /// </summary>
         /// <param name="inMicroModule"></param>
-        public AccountRequestsModule(MicroCoreModule inMicroModule) : base (inMicroModule) {}
 	}
 }

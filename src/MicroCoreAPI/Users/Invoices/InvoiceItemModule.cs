@@ -1,4 +1,3 @@
-using Quaretix.Interfaces;
 using Quaretix.ValleTra.DatabaseLayer;
 using Quaretix.ValleTra.Misc.Cache;
 

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
 using Quaretix.ValleTra.DatabaseLayer;
+using Quaretix.ValleTra.BusinessLayer.BusinessConfig;
 
 
 namespace Quaretix.ValleTra.MicroCore.Bases

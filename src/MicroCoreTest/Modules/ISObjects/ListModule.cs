@@ -1,8 +1,7 @@
 using System.Collections;
-using Quaretix.ValleTra.MicroCore.Resources;
 using Quaretix.ValleTra.MicroCore.Bases;
 
-namespace Quaretix.ValleTra.MicroCore.ProductComponents
+namespace Quaretix.ValleTra.MicroCore.Bases
 {
 	/// <summary>
 	/// Základní modul seznamu objektů

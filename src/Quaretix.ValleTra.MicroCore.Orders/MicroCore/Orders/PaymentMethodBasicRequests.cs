@@ -1,11 +1,7 @@
-using Quaretix.ValleTra.MicroCore.Bases.GeneratedData;
-using Quaretix.ValleTra.MicroCore.InetFacade.GeneratedData;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
 using Quaretix.ValleTra.Misc;
-using Quaretix.ValleTra.MicroCore.Catalogue.Categories;
 using Quaretix.ValleTra.MicroCore.Catalogue.Products;
-using Quaretix.ValleTra.MicroCore.InetFacade;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

@@ -1,9 +1,6 @@
 using Quaretix.ValleTra.DatabaseLayer;
-using Quaretix.ValleTra.MicroCore.Bases.GeneratedData;
 using Quaretix.ValleTra.Misc.Logging;
-using Quaretix.ValleTra.MicroCore.InetFacade.GeneratedData;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
-using Quaretix.ValleTra.MicroCore.InetFacade;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

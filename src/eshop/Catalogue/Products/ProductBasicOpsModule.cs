@@ -6,7 +6,6 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
     using Quaretix.ValleTra.MicroCore.Catalogue;
 	using Quaretix.ValleTra.Misc.Logging;
-	using Quaretix.ValleTra.MicroCore.BL.Catalogue.Product;
 
 	public class ProductBasicOpsModule : BaseModule
     {

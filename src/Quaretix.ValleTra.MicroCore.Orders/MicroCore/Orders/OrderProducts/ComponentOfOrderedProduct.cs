@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Data;
 using Quaretix.ValleTra.DatabaseLayer;
-using Quaretix.ValleTra.MicroCore.Bases.GeneratedData;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Catalogue.Products;
 

@@ -1,5 +1,4 @@
 using System;
-using Quaretix.ValleTra.MicroCore.Bases.GeneratedData;
 
 namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
 {

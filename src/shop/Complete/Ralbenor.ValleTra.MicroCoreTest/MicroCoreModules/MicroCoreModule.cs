@@ -225,6 +225,16 @@ namespace Quaretix.ValleTra.MicroCore
         }
 
         // Overloads of WriteError functions that log error in LogObject
+        public void WriteError(Exception e)
+        {
+            WriteError(e, (int)TracePrior.TP_Normal);
+        }
+
+        public async Task WriteErrorAsync(Exception e)
+        {
+            await WriteErrorAsync(e, (int)TracePrior.TP_Normal);
+        }
+
         public void WriteError(Exception e, int Priority)
         {
             SetLastError(e);

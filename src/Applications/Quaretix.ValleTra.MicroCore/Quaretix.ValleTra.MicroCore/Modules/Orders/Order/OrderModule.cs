@@ -35,7 +35,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 		/// <returns>Result state of method</returns>
 		public RESULT_STATE ReadOrderPaymentByVarSymbol(string inpVarSymbol,
 		                                                int inpPaymentID,
-		                                                ref Bases.BaseData outAccountData,
+		                                                ref BaseData outAccountData,
 		                                                string ProcedureName)
 		{
 			RESULT_STATE rtRes = RESULT_STATE.INITIALIZED;
@@ -88,7 +88,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 		public RESULT_STATE ReadOrderPaymentByTransactionId(string inpTransactionId,
 		                                                    string inpVarSymbol,
 		                                                    int inpPaymentID,
-		                                                    ref Bases.BaseData outAccountData,
+		                                                    ref BaseData outAccountData,
 		                                                    string ProcedureName)
 		{
 			RESULT_STATE rtRes = RESULT_STATE.INITIALIZED;
@@ -355,7 +355,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 		/// <returns>Result state of method</returns>
 		public RESULT_STATE ReadOrderByPersonalDataHolder(int idPersonalDataholder, 
 			                                              int group, 
-                                                          ref Bases.BaseData outAccountData,
+                                                          ref BaseData outAccountData,
 		                                                  string ProcedureName,
                                                           bool useEncryption,
 		                                                  string keyName)

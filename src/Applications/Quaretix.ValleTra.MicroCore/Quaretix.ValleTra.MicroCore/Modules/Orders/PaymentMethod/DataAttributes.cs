@@ -7,7 +7,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 	/// <summary>
 	/// Structure stores basic and essential information about payment.
 	/// </summary>
-	public class PaymentMethodAttributes : Quaretix.ValleTra.MicroCore.Bases.ISObjectBaseAttributes
+	public class PaymentMethodAttributes : Quaretix.ValleTra.MicroCore.ISObjectBaseAttributes
 	{
 		/// <summary>
 		/// Constructor.

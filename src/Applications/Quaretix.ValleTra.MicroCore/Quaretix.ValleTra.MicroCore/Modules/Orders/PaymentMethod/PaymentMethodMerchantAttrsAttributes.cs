@@ -8,7 +8,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 	/// This structure contains information about the "additional properties" of payment
 	/// they are free of ID of owners.
 	/// </summary>
-	public class PaymentMethodMerchantAttrsAttributes : Quaretix.ValleTra.MicroCore.Bases.BaseAttributes
+	public class PaymentMethodMerchantAttrsAttributes : Quaretix.ValleTra.MicroCore.BaseAttributes
 	{
 		public override void SetPrimaryKey(System.Int32 Value)
 		{

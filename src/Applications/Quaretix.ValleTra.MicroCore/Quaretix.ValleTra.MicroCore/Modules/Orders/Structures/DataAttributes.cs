@@ -8,7 +8,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 	/// This structure contains information about order.
 	/// </summary>
 	[Serializable]
-	public class OrderAttributes : Quaretix.ValleTra.MicroCore.Bases.ISObjectBaseAttributes
+	public class OrderAttributes : Quaretix.ValleTra.MicroCore.ISObjectBaseAttributes
 	{
 		/// <summary>
 		/// Constructor of the structure.

@@ -1,0 +1,82 @@
+namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
+{
+	using System;
+	using System.Data.SqlClient;
+
+	using Quaretix.ValleTra.Misc.Logging;
+
+	/// <summary>
+	/// Reads the ids a product row refers to (sp_read_Product)
+	/// </summary>
+	public class ProductIDReadingModule : BaseModule
+	{
+		public ProductIDReadingModule(MicroCoreModule inMicroCoreModule) : base(inMicroCoreModule)
+		{
+		}
+
+		public int ReadProductISObjectID(int inpProductID, ref int outISObjectID)
+		{
+			return GetProductColumnID(inpProductID, "ID_IS_object", ref outISObjectID);
+		}
+
+		public int ReadProductURLReferenceHolderID(int inpProductID, ref int outURLReferenceHolderID)
+		{
+			return GetProductColumnID(inpProductID, "ID_URL_reference_holder", ref outURLReferenceHolderID);
+		}
+
+		public int ReadProductProductBaseID(int inpProductID, ref int outProductBaseID)
+		{
+			return GetProductColumnID(inpProductID, "ID_product_base", ref outProductBaseID);
+		}
+
+		// 4 - read, 0 - no such product, 1 - database error
+		private int GetProductColumnID(int inpProductID, string inpColumnName, ref int outID)
+		{
+			int aErrorCode = 0;
+
+			SqlParameter[] aParams = new SqlParameter[1];
+			aParams[0] = new SqlParameter("@ID_product", inpProductID);
+
+			try
+			{
+				using (SqlDataReader aReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Product", aParams))
+				{
+					if (aReader.Read())
+					{
+						outID = aReader.GetInt32(aReader.GetOrdinal(inpColumnName));
+						aErrorCode = 4;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
+				aMessageLogRequest.Description = e.Source;
+				aMessageLogRequest.Message = e.Message;
+				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
+				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
+				_MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
+
+				aErrorCode = 1;
+			}
+
+			return aErrorCode;
+		}
+	}
+
+	// Product modules that ProductsModule hands out; nothing calls a member of them yet.
+	public class ProductBasicRequestsModule : BaseModule
+	{
+		public ProductBasicRequestsModule(MicroCoreModule inMicroCoreModule) : base(inMicroCoreModule)
+		{
+		}
+	}
+
+	public class ProductPropertyRefinementModule : BaseModule
+	{
+		public ProductPropertyRefinementModule(MicroCoreModule inMicroCoreModule) : base(inMicroCoreModule)
+		{
+		}
+	}
+}
