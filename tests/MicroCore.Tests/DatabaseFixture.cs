@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Npgsql;
 using Quaretix.ValleTra.DatabaseLayer;
 using Quaretix.ValleTra.Misc.Cache;
@@ -73,9 +74,10 @@ namespace MicroCore.Tests
 			}
 		}
 
-		static string FindRepoFolder(string name)
+		// the repository's folder of that name, found from this source file's place
+		static string FindRepoFolder(string name, [CallerFilePath] string sourceFile = null)
 		{
-			for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			for (DirectoryInfo dir = new DirectoryInfo(Path.GetDirectoryName(sourceFile)); dir != null; dir = dir.Parent)
 				if (Directory.Exists(Path.Combine(dir.FullName, name)) && Directory.Exists(Path.Combine(dir.FullName, "src")))
 					return Path.Combine(dir.FullName, name);
 			throw new DirectoryNotFoundException(name);
