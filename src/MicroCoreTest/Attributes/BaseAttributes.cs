@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 
 namespace Quaretix.ValleTra.MicroCore.Bases
 {
+	[Serializable]
 	public class ISObjectAttributes : BaseAttributes
 	{
 		public int IDISObjectType;

@@ -41,7 +41,7 @@ namespace Quaretix.ValleTra.MicroCore
         }
         public bool ReadAll
         {
-            get { return _ReadAll = false; }
+            get { return _ReadAll; }
             set { _ReadAll = value; }
         }
 
