@@ -266,7 +266,8 @@ namespace SqlServerStandIn
 						NpgsqlDbType type = p.Value == null && p.Kind == Kind.Text ? NpgsqlDbType.Unknown : p.DbType;
 						cmd.Parameters.Add(new NpgsqlParameter { NpgsqlDbType = type, Value = p.Value ?? DBNull.Value });
 						string name = p.Name.TrimStart('@');
-						args.Add((name.Length > 0 ? name + " => " : "") + "$" + cmd.Parameters.Count);
+						// quoted in the folded (lower) case, so that names such as @Column or @Table (reserved words) pass too
+						args.Add((name.Length > 0 ? "\"" + name.ToLowerInvariant() + "\" => " : "") + "$" + cmd.Parameters.Count);
 					}
 					cmd.CommandText = "SELECT * FROM " + proc + "(" + string.Join(", ", args) + ")";
 				}

@@ -50,14 +50,23 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
             int lResult = 0;
 
             SqlParameter[] lParameters;
-            lParameters = new SqlParameter[1];
+            lParameters = new SqlParameter[4];
 
             lParameters[0] = new SqlParameter("@value", DbType.Double);
             lParameters[0].Value = inpPrice.Value;
 
+            lParameters[1] = new SqlParameter("@ID_currency", DbType.Int32);
+            lParameters[1].Value = inpCurrencyID;
+
+            lParameters[2] = new SqlParameter("@ID_price_list", DbType.Int32);
+            lParameters[2].Value = inpPriceListID;
+
+            lParameters[3] = new SqlParameter("@ID_product", DbType.Int32);
+            lParameters[3].Value = inpProductID;
+
             try
             {
-                _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_Price", lParameters);
+                outPriceID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_Price", lParameters);
                 lResult = 4;
             }
             catch (Exception ex)
@@ -83,7 +92,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
         {
             int lResult = 0;
 
-            GetPrice(inpCurrencyID, inpPriceListID, inpProductID, ref outPriceValue);
+            lResult = GetPrice(inpCurrencyID, inpPriceListID, inpProductID, ref outPriceValue);
 
             return lResult;
         } // ReadPrice
@@ -111,6 +120,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
             try
             {
                 SqlDataReader lReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Price", lParameters);
+                if (lReader.Read())
+                    outPriceValue = lReader.GetDouble(0);
                 lReader.Close();
                 lResult = 4;
             }

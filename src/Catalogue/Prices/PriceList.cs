@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.Data;
+using System.Data.SqlClient;
+using Quaretix.ValleTra.Misc.Logging;
 
 namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
 {
@@ -49,6 +52,38 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
         {
             ArrayList lAccountPriceListIDList = new ArrayList();
             int lResult = 0;
+
+            SqlParameter[] lParameters = new SqlParameter[2];
+
+            lParameters[0] = new SqlParameter("@ID_account", DbType.Int32);
+            lParameters[0].Value = inpAccountID;
+
+            lParameters[1] = new SqlParameter("@ID_product", DbType.Int32);
+            lParameters[1].Value = inpProductID;
+
+            try
+            {
+                SqlDataReader lReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_PriceListForAccountAndProduct", lParameters);
+                if (lReader.Read())
+                {
+                    outPriceListID = lReader.GetInt32(0);
+                    outPriceListType = lReader.GetInt16(1);
+                }
+                lReader.Close();
+                lResult = 4;
+            }
+            catch (Exception ex)
+            {
+                var log = new MessageLogRequest();
+                log.Description = ex.Source;
+                log.Message = ex.Message;
+                log.Priority = (int)TracePrior.TP_Normal;
+                log.LogFileID = LogFileIdentifier.LFI_Catalogue;
+                log.RequestType = LogRequestType.RT_Sys_Create;
+                _MicroCore.LogObjectMod.WriteMessage(log);
+
+                lResult = 1;
+            }
 
             return lResult;
         } // ReadPriceListIDForAccountAndProduct

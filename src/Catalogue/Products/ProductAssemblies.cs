@@ -42,7 +42,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            GetAssemblyIDForProduct(inpProductID, ref outProductAssemblyID);
+            lResult = GetAssemblyIDForProduct(inpProductID, ref outProductAssemblyID);
 
             return lResult;
         } // ReadAssemblyIDForProduct
@@ -51,11 +51,16 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            SqlParameter[] lParameters = new SqlParameter[0];
+            SqlParameter[] lParameters = new SqlParameter[1];
+
+            lParameters[0] = new SqlParameter("@ID_product", DbType.Int32);
+            lParameters[0].Value = inpProductID;
 
             try
             {
                 SqlDataReader lReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_ProductAssembly", lParameters);
+                if (lReader.Read())
+                    outProductAssemblyID = lReader.GetInt32(0);
                 lReader.Close();
                 lResult = 4;
             }
@@ -79,6 +84,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
+            lResult = GetCompOfProductIDsForAssembly(inpProductAssemblyID, ref outCompOfProductIDList);
+
             return lResult;
         } // ReadCompOfProductIDsForAssembly
 
@@ -86,11 +93,16 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            SqlParameter[] lParameters = new SqlParameter[0];
+            SqlParameter[] lParameters = new SqlParameter[1];
+
+            lParameters[0] = new SqlParameter("@ID_product_assembly", DbType.Int32);
+            lParameters[0].Value = inpProductAssemblyID;
 
             try
             {
                 SqlDataReader lReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_ComponentOfProduct", lParameters);
+                while (lReader.Read())
+                    outCompOfProductIDList.Add(lReader.GetInt32(0));
                 lReader.Close();
                 lResult = 4;
             }
@@ -114,7 +126,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            GetComponentGroupIDsForAssembly(inpProductAssemblyID, ref outComponentGroupIDList);
+            lResult = GetComponentGroupIDsForAssembly(inpProductAssemblyID, ref outComponentGroupIDList);
 
             return lResult;
         } // ReadComponentGroupIDsForAssembly
@@ -123,11 +135,16 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            SqlParameter[] lParameters = new SqlParameter[0];
+            SqlParameter[] lParameters = new SqlParameter[1];
+
+            lParameters[0] = new SqlParameter("@ID_product_assembly", DbType.Int32);
+            lParameters[0].Value = inpProductAssemblyID;
 
             try
             {
                 SqlDataReader lReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_ComponentGroupForProduct", lParameters);
+                while (lReader.Read())
+                    outComponentGroupIDList.Add(lReader.GetInt32(0));
                 lReader.Close();
                 lResult = 4;
             }
@@ -187,7 +204,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
             int lResult = 0;
 
             SplitProductAssemblyData(inpProductAssemblyData, ref lProductAssembly);
-            StoreProductAssembly(lProductAssembly, inpProductID, ref outProductAssemblyID);
+            lResult = StoreProductAssembly(lProductAssembly, inpProductID, ref outProductAssemblyID);
 
             return lResult;
         } // StoreProductAssemblyData
@@ -203,11 +220,11 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
             lParameters[0].Value = inpProductAssembly.CanChooseFromAllParts;
 
             lParameters[1] = new SqlParameter("@ID_product", DbType.Int32);
-            lParameters[1].Value = inpProductAssembly.IDProduct;
+            lParameters[1].Value = inpProductID;
 
             try
             {
-                _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_ProductAssembly", lParameters);
+                outProductAssemblyID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_ProductAssembly", lParameters);
                 lResult = 4;
             }
             catch (Exception ex)
@@ -230,11 +247,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            SqlParameter[] lParameters = new SqlParameter[0];
+            SqlParameter[] lParameters = new SqlParameter[1];
+
+            lParameters[0] = new SqlParameter("@ID_product_assembly", DbType.Int32);
+            lParameters[0].Value = inpProductAssemblyID;
 
             try
             {
-                _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_", lParameters);
+                _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_ProductAssembly", lParameters);
                 lResult = 4;
             }
             catch (Exception ex)
@@ -336,6 +356,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         private int SplitProductAssemblyData(ProductAssemblyData inpProductAssemblyData, ref ProductAssemblyAttributes outProductAssembly)
         {
             int lResult = 0;
+
+            outProductAssembly = inpProductAssemblyData.ProductAssembly;
 
             return lResult;
         } // SplitProductAssemblyData

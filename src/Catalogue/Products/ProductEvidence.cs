@@ -94,9 +94,10 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
             _MicroCore.Users.Rights.RightsChecking.CheckRights(lFCID, lObjectID, lRightType, inpSessionID, ref outRefusalReason, ref lAllowed);
             if (lAllowed == 1)
             {
-                AddPriceToProduct(inpCurrencyID, inpPrice, inpPriceListID, inpProductID, ref outPriceID);
+                lResult = AddPriceToProduct(inpCurrencyID, inpPrice, inpPriceListID, inpProductID, ref outPriceID);
             } // if
             AddPriceToProductLogEntry(inpCurrencyID, inpPriceListID, inpProductID, outRefusalReason, ref lLoggedRequest);
+            _MicroCore.LoggedRequest.StoreLoggedRequestData(lLoggedRequest);
 
             return lResult;
         } // AddPriceToProductRequest
@@ -119,7 +120,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
-            _MicroCore.Catalogue.Prices.Price.StorePrice(inpCurrencyID, inpPrice, inpPriceListID, inpProductID, ref outPriceID);
+            lResult = _MicroCore.Catalogue.Prices.Price.StorePrice(inpCurrencyID, inpPrice, inpPriceListID, inpProductID, ref outPriceID);
 
             return lResult;
         } // AddPriceToProduct
@@ -155,7 +156,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
                 _MicroCore.Catalogue.Prices.PriceList.ReadPriceListIDForAccountAndProduct(lAccountID, inpProductID, ref lPriceListID, ref outPriceListType);
 
-                ReadProductPrice(lAccountID, inpCompOfProductChosenIDList, inpCurrencyID, lPriceListID, inpProductID, ref outPriceValue);
+                lResult = ReadProductPrice(lAccountID, inpCompOfProductChosenIDList, inpCurrencyID, lPriceListID, inpProductID, ref outPriceValue);
             } // if
 
             ReadProductPriceLogEntry(inpProductID, outRefusalReason, inpSessionID, ref lLoggedRequest);
@@ -182,6 +183,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         private int ReadProductPrice(int inpAccountID, ArrayList inpCompOfProductChosenIDList, int inpCurrencyID, int inpPriceListID, int inpProductID, ref double outPriceValue)
         {
             int lResult = 0;
+
+            lResult = _MicroCore.Catalogue.Prices.Price.ReadPrice(inpCurrencyID, inpPriceListID, inpProductID, ref outPriceValue);
 
             return lResult;
         } // ReadProductPrice
@@ -229,12 +232,17 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         {
             int lResult = 0;
 
+            lResult = _MicroCore.Catalogue.Products.ProductIDReading.ReadProductEndPriceListID(inpProductID, ref outPriceListID);
+            ReadDefPriceListForProductSupplyDEPL(ref outPriceListType);
+
             return lResult;
         } // ReadDefaultPriceListForProduct
 
         private int ReadDefPriceListForProductSupplyDEPL(ref short outPriceListType)
         {
             int lResult = 0;
+
+            outPriceListType = (short)Quaretix.ValleTra.MicroCore.Catalogue.Prices.EnumPriceListType.default_end;
 
             return lResult;
         } // ReadDefPriceListForProductSupplyDEPL

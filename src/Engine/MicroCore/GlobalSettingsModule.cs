@@ -168,7 +168,7 @@ namespace Quaretix.ValleTra.MicroCore
 		{
 			Int32 m_Result = 0;
 
-			GetAccountGroupTypeForPriceListSupply(ref outAccountGroupType);
+			m_Result = GetAccountGroupTypeForPriceListSupply(ref outAccountGroupType);
 
 			return m_Result;
 		}
@@ -179,6 +179,10 @@ namespace Quaretix.ValleTra.MicroCore
 		private Int32 GetAccountGroupTypeForPriceListSupply(ref Int16 outAccountGroupType)
 		{
 			Int32 m_Result = 0;
+			BaseData setting = null;
+			m_Result = (Int32)ReadSettingByKey("Catalogue", "PriceList", "AccountGroupTypeForPriceListSupply", ref setting, "sp_read_SettingByKey");
+			if (m_Result == (Int32)RESULT_STATE.FINISHED)
+				outAccountGroupType = Convert.ToInt16(setting.Data[setting.Data.ColumnMapping["value"]]);
 			return m_Result;
 		}
 
@@ -190,7 +194,7 @@ namespace Quaretix.ValleTra.MicroCore
 		{
 			Int32 m_Result = 0;
 
-			GetGlobalDefaultPriceList(ref outPriceListID);
+			m_Result = GetGlobalDefaultPriceList(ref outPriceListID);
 
 			return m_Result;
 		}
@@ -198,6 +202,10 @@ namespace Quaretix.ValleTra.MicroCore
         private Int32 GetGlobalDefaultPriceList(ref Int32 outPriceListID)
 		{
 			Int32 m_Result = 0;
+			BaseData setting = null;
+			m_Result = (Int32)ReadSettingByKey("Catalogue", "PriceList", "GlobalDefaultPriceList", ref setting, "sp_read_SettingByKey");
+			if (m_Result == (Int32)RESULT_STATE.FINISHED)
+				outPriceListID = Convert.ToInt32(setting.Data[setting.Data.ColumnMapping["value"]]);
 			return m_Result;
 		}
 	}

@@ -1428,9 +1428,9 @@ namespace Quaretix.ValleTra.MicroCore
 					try
 					{
 						object dummy = null;
-						if (!Procedure.SelectedFieldsForCount)
-							dummy = await (Task<object>)_MicroCore.DBEngineMod.ExecuteScalarAsync(Procedure.QueryConfig.Name,
-								cType, query, myParams);
+						// the count is the first column, also when selected fields follow it
+						dummy = await (Task<object>)_MicroCore.DBEngineMod.ExecuteScalarAsync(Procedure.QueryConfig.Name,
+							cType, query, myParams);
 
 						// Vyber a uklada se pocet zaznamu do Count 
 						if (dummy != null)
@@ -1789,7 +1789,7 @@ namespace Quaretix.ValleTra.MicroCore
 
 					BaseData tempData = null;
 					RESULT_STATE assignResult = AssignObjectSQLData(ref tempData, locReader);
-					if (myResult == RESULT_STATE.SQL_QUERY_ERROR)
+					if (assignResult == RESULT_STATE.SQL_QUERY_ERROR)
 					{
 						// plni se jen BaseData.Data, na sortedpropconfigu nezalezi - tato chyba nenastane
 						return assignResult;
@@ -1866,7 +1866,7 @@ namespace Quaretix.ValleTra.MicroCore
 				Dictionary<string, int> clNameId = List.ColumnMapping;
 				if (List.ColumnMapping.Count == 0)
 					CreateColumnMapping(locReader, ref clNameId,
-						Procedure.QueryConfig.Name.ToLower());
+						Procedure.QueryConfig.Name.ToLower(), Procedure.SelectedFields.GetHashKey());
 				List.ColumnMapping = clNameId;
 
 				int _tIDLanguage;
@@ -2268,6 +2268,7 @@ namespace Quaretix.ValleTra.MicroCore
 			sql = sql.Replace("<KEYNAME>", keyName.Replace("]", "]]"));
 
 			_MicroCore.DBEngineMod.ExecuteNonQuery(CommandType.Text, sql);
+			_keyCounters.Open(keyName);
 		}
 
 		public void CloseKey(string keyName)

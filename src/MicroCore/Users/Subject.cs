@@ -213,7 +213,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 		{
 			int retVal = (int)RESULT_STATE.INITIALIZED;
 
-			this.GetCountryLangDependantID(inpCountryID, ref outLangDependantID);
+			retVal = this.GetCountryLangDependantID(inpCountryID, ref outLangDependantID);
 
 			return retVal;
 		}
@@ -233,6 +233,8 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 			try
 			{
 				SqlDataReader sqlRead = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Country", sqlParams);
+				if (sqlRead.Read())
+					outLangDependantID = sqlRead.GetInt32(2);
 
 				sqlRead.Close();
 				retVal = (int)RESULT_STATE.FINISHED;

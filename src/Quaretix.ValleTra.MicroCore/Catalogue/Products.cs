@@ -16,17 +16,22 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
 		public int ReadProductISObjectID(int inpProductID, ref int outISObjectID)
 		{
-			return GetProductColumnID(inpProductID, "ID_IS_object", ref outISObjectID);
+			return GetProductColumnID(inpProductID, "IDISObject", ref outISObjectID);
 		}
 
 		public int ReadProductURLReferenceHolderID(int inpProductID, ref int outURLReferenceHolderID)
 		{
-			return GetProductColumnID(inpProductID, "ID_URL_reference_holder", ref outURLReferenceHolderID);
+			return GetProductColumnID(inpProductID, "IDURLReferenceHolder", ref outURLReferenceHolderID);
 		}
 
 		public int ReadProductProductBaseID(int inpProductID, ref int outProductBaseID)
 		{
-			return GetProductColumnID(inpProductID, "ID_product_base", ref outProductBaseID);
+			return GetProductColumnID(inpProductID, "IDProductBase", ref outProductBaseID);
+		}
+
+		public int ReadProductEndPriceListID(int inpProductID, ref int outPriceListID)
+		{
+			return GetProductColumnID(inpProductID, "IDEndPriceList", ref outPriceListID);
 		}
 
 		// 4 - read, 0 - no such product, 1 - database error

@@ -1,4 +1,5 @@
 using System;
+using Quaretix.ValleTra.Misc.Cache;
 
 namespace Quaretix.ValleTra.MicroCore
 {
@@ -13,6 +14,12 @@ namespace Quaretix.ValleTra.MicroCore
         public Int32 CacheRead(int inpAccountID, ref int outAccountParentID)
         {
             Int32 m_Result = 0;
+            object obj = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreAccount + "_Parent", inpAccountID.ToString());
+            if (obj is int)
+            {
+                outAccountParentID = (int)obj;
+                m_Result = (Int32)RESULT_STATE.FINISHED;
+            }
 
             return m_Result;
         }
@@ -20,6 +27,8 @@ namespace Quaretix.ValleTra.MicroCore
         public Int32 CacheStore(Quaretix.ValleTra.MicroCore.Users.Accounts.AccountAttributes inpAccount)
         {
             Int32 m_Result = 0;
+            _MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreAccount + "_Parent", inpAccount.IDAccount.ToString(), inpAccount.IDParentAccount, DateTime.Now.AddMinutes(20));
+            m_Result = (Int32)RESULT_STATE.FINISHED;
 
             return m_Result;
         }

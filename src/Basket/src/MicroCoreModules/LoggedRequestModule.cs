@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 
 using Quaretix.ValleTra.MicroCore.Bases;
@@ -20,6 +21,7 @@ namespace Quaretix.ValleTra.MicroCore
 		public int StoreLoggedRequestData(LoggedRequest inpLoggedRequest)
 		{			
 			int result = 0;
+			result = StoreLoggedRequest(inpLoggedRequest);
 			return result;
 		}
 
@@ -31,6 +33,28 @@ namespace Quaretix.ValleTra.MicroCore
 		private int StoreLoggedRequest(LoggedRequest inpLoggedRequest)
 		{
 			int result = 0;
+
+			SqlParameter[] parameters = new SqlParameter[]{
+				new SqlParameter("@RequestType",	SqlDbType.SmallInt),
+				new SqlParameter("@LoggedOn",		SqlDbType.DateTime2),
+				new SqlParameter("@Params",		SqlDbType.NVarChar),
+				new SqlParameter("@IDAccount",		SqlDbType.Int)};
+
+			parameters[0].Value = inpLoggedRequest.RequestType;
+			parameters[1].Value = inpLoggedRequest.LoggedOn;
+			parameters[2].Value = inpLoggedRequest.Params;
+			parameters[3].Value = inpLoggedRequest.IDAccount;
+
+			try
+			{
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_LoggedRequest", parameters);
+				result = (int)RESULT_STATE.FINISHED;
+			}
+			catch (Exception e)
+			{
+				_MicroCore.WriteError(e, 1);
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
+			}
 			return result;
 		}
 

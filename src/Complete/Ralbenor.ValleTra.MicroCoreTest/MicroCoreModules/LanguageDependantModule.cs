@@ -68,7 +68,7 @@ namespace Quaretix.ValleTra.MicroCore
 			LanguageDependantAttributes langDependant = new LanguageDependantAttributes();
 			SplitLanguageDependantData(inpLangDependantData, ref langDependant);
 			//2. Store language dependant attributes
-			StoreLanguageDependant(langDependant, ref outLangDependantID);
+			result = StoreLanguageDependant(langDependant, ref outLangDependantID);
 			return result;
 		}
 
@@ -80,7 +80,7 @@ namespace Quaretix.ValleTra.MicroCore
 			SqlParameter[] parameters = new SqlParameter[]{};
 			try
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_LanguageDependant", parameters);
+				outLangDependantID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_LanguageDependant", parameters));
 
 				result = 4;
 			}
@@ -136,7 +136,7 @@ namespace Quaretix.ValleTra.MicroCore
 		{			
 			int result = 0;
 			//Delete language dependant attributes
-			DeleteLanguageDependant(inpLangDependantID);
+			result = DeleteLanguageDependant(inpLangDependantID);
 			return result;
 		}
 
@@ -144,10 +144,13 @@ namespace Quaretix.ValleTra.MicroCore
 		{
 			int result = 0;
 
-			SqlParameter[] parameters = new SqlParameter[]{};
+			SqlParameter[] parameters = new SqlParameter[]{
+				new SqlParameter("@intIDLanguageDependant", SqlDbType.Int)};
+
+			parameters[0].Value = inpLangDependantID;
 			try
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_", parameters);
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_LanguageDependant", parameters);
 
 				result = 4;
 			}
@@ -179,7 +182,7 @@ namespace Quaretix.ValleTra.MicroCore
 		{			
 			int result = 0;
 
-			StoreLanguageAttrs(inpLangDependantID, inpLanguageAttrs, inpLanguageID);
+			result = StoreLanguageAttrs(inpLangDependantID, inpLanguageAttrs, inpLanguageID);
 			return result;
 		}
 
@@ -192,10 +195,14 @@ namespace Quaretix.ValleTra.MicroCore
 
 			SqlParameter[] parameters = new SqlParameter[]{
 				new SqlParameter("@name", 			DbType.AnsiStringFixedLength),
-				new SqlParameter("@description", 		DbType.AnsiStringFixedLength)};
+				new SqlParameter("@description", 		DbType.AnsiStringFixedLength),
+				new SqlParameter("@intIDLanguageDependant",	SqlDbType.Int),
+				new SqlParameter("@intIDLanguage",		SqlDbType.Int)};
 
 			parameters[0].Value = inpLanguageAttrs.Name;
 			parameters[1].Value = inpLanguageAttrs.Description;
+			parameters[2].Value = inpLangDependantID;
+			parameters[3].Value = inpLanguageID;
 
 			try
 			{

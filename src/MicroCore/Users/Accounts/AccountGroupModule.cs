@@ -23,7 +23,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public int ReadAccountGroupRightsHolderID(int inpAccountGroupID, ref int outRightsHolderID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			GetAccountGroupRightsHolderID(inpAccountGroupID, ref outRightsHolderID);
+			microCoreResult = GetAccountGroupRightsHolderID(inpAccountGroupID, ref outRightsHolderID);
 			return microCoreResult;
 		}
 
@@ -37,11 +37,15 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int GetAccountGroupRightsHolderID(int inpAccountGroupID, ref int outRightsHolderID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-      SqlParameter[] sqlParameters = new SqlParameter[0];
+      SqlParameter[] sqlParameters = new SqlParameter[1];
+			sqlParameters[0] = new SqlParameter("@ID_account_group", DbType.Int32);
+			sqlParameters[0].Value = inpAccountGroupID;
 
 			try
 			{
 				SqlDataReader sqlReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_AccountGroup", sqlParameters);
+				if(sqlReader.Read())
+					outRightsHolderID = sqlReader.GetInt32(2);
         sqlReader.Close();
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
@@ -79,13 +83,13 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 					break;
 				}
 
-				this.ReadAccountGroupType(outAccountGroupID, ref accountGroupType);
+				microCoreResult = this.ReadAccountGroupType(outAccountGroupID, ref accountGroupType);
 
 				if(accountGroupType == inpRequestedAccountGroupType)
 				{
 					break;
 				}
-			} while(outAccountGroupID == 0);
+			} while(outAccountGroupID != 0);
 
 			return microCoreResult;
 		}
@@ -103,7 +107,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public int ReadAccountGroupAssignedPriceList(int inpAccountGroupID, ref int outPriceListID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			GetAccountGroupAssignedPriceList(inpAccountGroupID, ref outPriceListID);
+			microCoreResult = GetAccountGroupAssignedPriceList(inpAccountGroupID, ref outPriceListID);
 			return microCoreResult;
 		}
 
@@ -117,11 +121,15 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int GetAccountGroupAssignedPriceList(int inpAccountGroupID, ref int outPriceListID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			SqlParameter[] sqlParameters = new SqlParameter[0];
+			SqlParameter[] sqlParameters = new SqlParameter[1];
+			sqlParameters[0] = new SqlParameter("@ID_account_group", DbType.Int32);
+			sqlParameters[0].Value = inpAccountGroupID;
 
 			try
 			{
 				SqlDataReader sqlReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_AccountGroup", sqlParameters);
+				if(sqlReader.Read())
+					outPriceListID = sqlReader.GetInt32(3);
 				sqlReader.Close();
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
@@ -186,7 +194,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public int ReadAccountGroupType(int inpAccountGroupID, ref short outAccountGroupType)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			GetAccountGroupType(inpAccountGroupID, ref outAccountGroupType);
+			microCoreResult = GetAccountGroupType(inpAccountGroupID, ref outAccountGroupType);
 			return microCoreResult;
 		}
 
@@ -200,11 +208,15 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int GetAccountGroupType(int inpAccountGroupID, ref short outAccountGroupType)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			SqlParameter[] sqlParameters = new SqlParameter[0];
+			SqlParameter[] sqlParameters = new SqlParameter[1];
+			sqlParameters[0] = new SqlParameter("@ID_account_group", DbType.Int32);
+			sqlParameters[0].Value = inpAccountGroupID;
 
 			try
 			{
 				SqlDataReader sqlReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_AccountGroup", sqlParameters);
+				if(sqlReader.Read())
+					outAccountGroupType = sqlReader.GetInt16(1);
 				sqlReader.Close();
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
@@ -233,7 +245,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public int ReadAccountGroupTypeForDiscountSupply(ref short outAccountGroupType)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			GetAccountGroupTypeForDiscountSupply(ref outAccountGroupType);
+			microCoreResult = GetAccountGroupTypeForDiscountSupply(ref outAccountGroupType);
 			return microCoreResult;
 		}
 
@@ -246,6 +258,10 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int GetAccountGroupTypeForDiscountSupply(ref short outAccountGroupType)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
+			BaseData setting = null;
+			microCoreResult = (int)_MicroCore.GlobalSettings.ReadSettingByKey("Users", "AccountGroup", "AccountGroupTypeForDiscountSupply", ref setting, "sp_read_SettingByKey");
+			if(microCoreResult == (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED)
+				outAccountGroupType = Convert.ToInt16(setting.Data[setting.Data.ColumnMapping["value"]]);
 
 			return microCoreResult;
 		}

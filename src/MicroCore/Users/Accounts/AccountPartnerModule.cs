@@ -26,7 +26,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public int ReadAccountAccountPartnerID(int inpAccountID, ref int outAccountPartnerID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			GetAccountAccountPartnerID(inpAccountID, ref outAccountPartnerID);
+			microCoreResult = GetAccountAccountPartnerID(inpAccountID, ref outAccountPartnerID);
 			return microCoreResult;
 		}
 
@@ -40,11 +40,15 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int GetAccountAccountPartnerID(int inpAccountID, ref int outAccountPartnerID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-      SqlParameter[] sqlParameters = new SqlParameter[0];
+      SqlParameter[] sqlParameters = new SqlParameter[1];
+			sqlParameters[0] = new SqlParameter("@ID_account", DbType.Int32);
+			sqlParameters[0].Value = inpAccountID;
 
 			try
 			{
 				SqlDataReader sqlReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_AccountPartner", sqlParameters);
+				if(sqlReader.Read())
+					outAccountPartnerID = sqlReader.GetInt32(0);
         sqlReader.Close();
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
@@ -78,7 +82,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
 			SplitAccountPartnerData(inpAccountPartnerData, ref accountPartner);
-			StoreAccountPartner(inpAccountID, accountPartner, ref outAccountPartnerID);
+			microCoreResult = StoreAccountPartner(inpAccountID, accountPartner, ref outAccountPartnerID);
 
 			return microCoreResult;
 		}
@@ -112,11 +116,11 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			sqlParameters[7] = new SqlParameter("@partner_ID", DbType.Int32);
 			sqlParameters[7].Value = inpAccountPartner.PartnerID;
 			sqlParameters[8] = new SqlParameter("@ID_account", DbType.Int32);
-			sqlParameters[8].Value = inpAccountPartner.IDAccount;
+			sqlParameters[8].Value = inpAccountID;
 
 			try
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_AccountPartner", sqlParameters);
+				outAccountPartnerID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_AccountPartner", sqlParameters));
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
 			catch(Exception err)
@@ -271,6 +275,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int SplitAccountPartnerData(AccountPartnerData inpAccountPartnerData, ref AccountPartner outAccountPartner)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
+			outAccountPartner = inpAccountPartnerData.AccountPartner;
 
 			return microCoreResult;
 		}

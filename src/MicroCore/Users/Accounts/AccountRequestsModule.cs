@@ -1,5 +1,6 @@
 namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 {
+	using System;
 	using System.Collections;
 	using System.Data.SqlClient;
 
@@ -29,7 +30,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
-			this.ReadAccountNumberOfOrders(inpAccountID, ref outCount);
+			microCoreResult = this.ReadAccountNumberOfOrders(inpAccountID, ref outCount);
 
 			return microCoreResult;
 		}
@@ -39,6 +40,22 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		{
 			ArrayList accountOrderIDList = new ArrayList();
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
+			SqlParameter[] sqlParameters = new SqlParameter[1];
+			sqlParameters[0] = new SqlParameter("@ID_account", inpAccountID);
+
+			try
+			{
+				SqlDataReader sqlReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_AccountOrders", sqlParameters);
+				while(sqlReader.Read())
+					accountOrderIDList.Add(sqlReader.GetInt32(0));
+				sqlReader.Close();
+				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
+			}
+			catch(Exception err)
+			{
+				_MicroCore.WriteError(err, 1);
+				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.SQL_QUERY_ERROR;
+			}
 
 			_MicroCore.Bases.List.ListCountItems(accountOrderIDList, ref outCount);
 
@@ -57,13 +74,16 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 
 			this.AssignAccntToAccountGroupSupplyFCID(ref reqFunctionClassID);
 
+			_MicroCore.Users.Rights.RightsChecking.CheckRights(reqFunctionClassID, 0, 0, inpSessionID, ref outRefusalReason, ref rightsGrantedResult);
+
 			if(rightsGrantedResult == (short)Quaretix.ValleTra.MicroCore.EnumCheckResult.OK)
 			{
-				this.AssignAccountToAccountGroup(inpAccountGroupID, inpAccountID);
+				microCoreResult = this.AssignAccountToAccountGroup(inpAccountGroupID, inpAccountID);
 				this.AssignAccntToAccountGroupSupplyAI(ref outAcceptInfo);
 			}
 
 			AssignAccntToAccountGroupLogEntry(outAcceptInfo, outRefusalReason, inpSessionID, ref logEntry);
+			_MicroCore.LoggedRequest.StoreLoggedRequestData(logEntry);
 
 			return microCoreResult;
 		}
@@ -87,6 +107,20 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int AssignAccountToAccountGroup(int inpAccountGroupID, int inpAccountID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
+			SqlParameter[] sqlParameters = new SqlParameter[2];
+			sqlParameters[0] = new SqlParameter("@ID_account_group", inpAccountGroupID);
+			sqlParameters[1] = new SqlParameter("@ID_account", inpAccountID);
+
+			try
+			{
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_AccountInAccountGroup", sqlParameters);
+				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
+			}
+			catch(Exception err)
+			{
+				_MicroCore.WriteError(err, 1);
+				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.SQL_QUERY_ERROR;
+			}
 
 			return microCoreResult;
 		}

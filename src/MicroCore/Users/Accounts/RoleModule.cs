@@ -22,7 +22,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public int ReadRoleRightsHolderID(int inpRoleID, ref int outRightsHolderID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			GetRoleRightsHolderID(inpRoleID, ref outRightsHolderID);
+			microCoreResult = GetRoleRightsHolderID(inpRoleID, ref outRightsHolderID);
 			return microCoreResult;
 		}
 
@@ -43,7 +43,8 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			try
 			{
         SqlDataReader sqlReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Role", sqlParameters);
-        outRightsHolderID = sqlReader.GetInt32(0);
+        if(sqlReader.Read())
+          outRightsHolderID = sqlReader.GetInt32(0);
         sqlReader.Close();
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}

@@ -30,7 +30,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
         {
             RESULT_STATE operationResult = base.ProcessStoreObjectError(e);
 
-            if (((SqlException)e).Message.ToUpper() == "DuplicatedFunction".ToUpper())
+            if (e is SqlException && ((SqlException)e).Message.ToUpper() == "DuplicatedFunction".ToUpper())
                 return RESULT_STATE.DUPLICATEDOBJECT;
             else
                 return operationResult;

@@ -27,12 +27,60 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			int result = 0;
 			return result;
 		}
+
+		private int UpdateISObjectType(ISObjectTypeAttributes inpISObjectType, int inpISObjectTypeID)
+		{
+			int result = 0;
+			SqlParameter[] myParams = new SqlParameter[] {
+				new SqlParameter("@intIDISObjectType", inpISObjectTypeID),
+				new SqlParameter("@EXECUTEEnabled", inpISObjectType.EXECUTEEnabled),
+				new SqlParameter("@ACCESSEnabled", inpISObjectType.ACCESSEnabled),
+				new SqlParameter("@READEnabled", inpISObjectType.READEnabled),
+				new SqlParameter("@CHANGEEnabled", inpISObjectType.CHANGEEnabled),
+				new SqlParameter("@CHANGERIGHTSEnabled", inpISObjectType.CHANGERIGHTSEnabled),
+				new SqlParameter("@WRITEEnabled", inpISObjectType.WRITEEnabled),
+				new SqlParameter("@DELETEEnabled", inpISObjectType.DELETEEnabled),
+				new SqlParameter("@Description", inpISObjectType.Description),
+				new SqlParameter("@ConfigName", inpISObjectType.ConfigName),
+				new SqlParameter("@ConfigCollection", inpISObjectType.ConfigCollection) };
+			try
+			{
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_update_ISObjectType", myParams);
+				result = (int)RESULT_STATE.FINISHED;
+			}
+			catch (Exception e)
+			{
+				_MicroCore.WriteError(e, 1);
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
+			}
+			return result;
+		}
 		#endregion
 
 		#region Request Methods
 		public int UpdateISObjectTypeRequest(ISObjectTypeData inpISObjectTypeData, int inpISObjectTypeID, int inpSessionID, ref string outAcceptInfo, ref string outRefusalReason)
 		{
 			int result = 0;
+			LoggedRequest logEntry = new LoggedRequest();
+			short rightsGrantedResult = (short)EnumCheckResult.Failed;
+			ISObjectTypeAttributes isObjectType = new ISObjectTypeAttributes();
+
+			_MicroCore.Users.Rights.RightsChecking.CheckRights((int)FunctionEnum.UNASSIGNED, 0, 0, inpSessionID, ref outRefusalReason, ref rightsGrantedResult);
+			if (rightsGrantedResult == (short)EnumCheckResult.OK)
+			{
+				SplitISObjectTypeData(inpISObjectTypeData, ref isObjectType);
+				result = UpdateISObjectType(isObjectType, inpISObjectTypeID);
+				if (result == (int)RESULT_STATE.FINISHED) outAcceptInfo = "ISObjectType " + inpISObjectTypeID + " updated";
+			}
+			else
+			{
+				result = (int)RESULT_STATE.NOTRIGHTS;
+				outRefusalReason = RESULT_STATE.NOTRIGHTS.ToString();
+			}
+
+			logEntry.LoggedOn = DateTime.Now;
+			logEntry.Params = "UpdateISObjectType " + inpISObjectTypeID + ": " + result;
+			_MicroCore.LoggedRequest.StoreLoggedRequestData(logEntry);
 			return result;
 		}
 		#endregion
@@ -91,6 +139,8 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		private int SplitISObjectTypeData(ISObjectTypeData inpISObjectTypeData, ref ISObjectTypeAttributes outISObjectType)
 		{
 			int result = 0;
+			outISObjectType = inpISObjectTypeData.ISObjectType;
+			result = (int)RESULT_STATE.FINISHED;
 			return result;
 		}
 		#endregion

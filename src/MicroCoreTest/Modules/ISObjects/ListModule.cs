@@ -19,6 +19,8 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		public int ListCountItems(ArrayList inpLevelIDList, ref int outCount)
 		{
 			int result = 0;
+			outCount = inpLevelIDList.Count;
+			result = (int)RESULT_STATE.FINISHED;
 			return result;
 		}
 
@@ -31,6 +33,14 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		public int ListRead(ArrayList inpCompOfProductIDList, ref int outCompOfProductID)
 		{
 			int result = 0;
+			// takes the next item off the list, 0 when the list is exhausted
+			outCompOfProductID = 0;
+			if (inpCompOfProductIDList.Count > 0)
+			{
+				outCompOfProductID = (int)inpCompOfProductIDList[0];
+				inpCompOfProductIDList.RemoveAt(0);
+			}
+			result = (int)RESULT_STATE.FINISHED;
 			return result;
 		}
 		#endregion
@@ -39,6 +49,10 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		public int ListAddList(ArrayList inpProductComponentIDList, ref ArrayList outProductComponentIDList)
 		{
 			int result = 0;
+			// adds the ids the output list does not hold yet
+			foreach (object id in inpProductComponentIDList)
+				if (!outProductComponentIDList.Contains(id)) outProductComponentIDList.Add(id);
+			result = (int)RESULT_STATE.FINISHED;
 			return result;
 		}
 		#endregion

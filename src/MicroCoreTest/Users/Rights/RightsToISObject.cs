@@ -67,7 +67,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		{
 			int result = 0;
 
-			SqlParameter[] parameters = new SqlParameter[7];
+			SqlParameter[] parameters = new SqlParameter[9];
 			parameters[0] = new SqlParameter("@EXECUTE", DbType.Int16);
 			parameters[0].Value = inpRightsToISObject.EXECUTE;
 			parameters[1] = new SqlParameter("@ACCESS", DbType.Int16);
@@ -82,9 +82,13 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			parameters[5].Value = inpRightsToISObject.WRITE;
 			parameters[6] = new SqlParameter("@DELETE", DbType.Int16);
 			parameters[6].Value = inpRightsToISObject.DELETE;
+			parameters[7] = new SqlParameter("@IDISObject", DbType.Int32);
+			parameters[7].Value = inpISObjectID;
+			parameters[8] = new SqlParameter("@IDRightsHolder", DbType.Int32);
+			parameters[8].Value = inpRightsHolderID;
 			try
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_RightsToISObject", parameters);
+				outRightsToISObjectID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_RightsToISObject", parameters));
 				result = 4;
 			}
 			catch(Exception exc)
@@ -106,10 +110,16 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			ref RightsToISObject outRightsToISObject)
 		{
 			int result = 0;
-			SqlParameter[] parameters = new SqlParameter[0];
+			SqlParameter[] parameters = new SqlParameter[2];
+			parameters[0] = new SqlParameter("@IDISObject", DbType.Int32);
+			parameters[0].Value = inpISObjectID;
+			parameters[1] = new SqlParameter("@IDRightsHolder", DbType.Int32);
+			parameters[1].Value = inpRightsHolderID;
 			try
 			{
 				SqlDataReader locReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_RightsToISObject", parameters);
+				if (locReader.Read())
+					outRightsToISObject = ReadRightsToISObject(locReader);
 				locReader.Close();
 				result = 4;
 			}
@@ -132,7 +142,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		{
 			int result = 0;
 			
-			SqlParameter[] parameters = new SqlParameter[7];
+			SqlParameter[] parameters = new SqlParameter[9];
 			parameters[0] = new SqlParameter("@EXECUTE", DbType.Int16);
 			parameters[0].Value = inpRightsToISObject.EXECUTE;
 			parameters[1] = new SqlParameter("@ACCESS", DbType.Int16);
@@ -147,6 +157,10 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			parameters[5].Value = inpRightsToISObject.WRITE;
 			parameters[6] = new SqlParameter("@DELETE", DbType.Int16);
 			parameters[6].Value = inpRightsToISObject.DELETE;
+			parameters[7] = new SqlParameter("@IDISObject", DbType.Int32);
+			parameters[7].Value = inpISObjectID;
+			parameters[8] = new SqlParameter("@IDRightsHolder", DbType.Int32);
+			parameters[8].Value = inpRightsHolderID;
 			try
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_update_RightsToISObject", parameters);
@@ -164,6 +178,22 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
                 result = 1;
 			}
 			return result;
+		}
+
+		// one row of sp_read_RightsToISObject / sp_read_RightsHolderRights
+		internal static RightsToISObject ReadRightsToISObject(SqlDataReader inpReader)
+		{
+			RightsToISObject rights = new RightsToISObject();
+			rights.EXECUTE = inpReader.GetInt16(0);
+			rights.ACCESS = inpReader.GetInt16(1);
+			rights.READ = inpReader.GetInt16(2);
+			rights.CHANGE = inpReader.GetInt16(3);
+			rights.CHANGERIGHTS = inpReader.GetInt16(4);
+			rights.WRITE = inpReader.GetInt16(5);
+			rights.DELETE = inpReader.GetInt16(6);
+			rights.IDRightsHolder = inpReader.GetInt32(7);
+			rights.IDISObject = inpReader.GetInt32(8);
+			return rights;
 		}
 	}
 }

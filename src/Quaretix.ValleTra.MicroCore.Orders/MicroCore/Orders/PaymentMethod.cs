@@ -19,7 +19,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         GetPaymentMethodISObjectID(inpPaymentMethodID, ref outISObjectID);
+         ret_val = GetPaymentMethodISObjectID(inpPaymentMethodID, ref outISObjectID);
 
          return ret_val;
       }
@@ -29,13 +29,15 @@ namespace Quaretix.ValleTra.MicroCore.Orders
          ref int outISObjectID)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
-         SqlParameter[] dbParams = new SqlParameter[0];
+         SqlParameter[] dbParams = { new SqlParameter("@ID_payment_method", inpPaymentMethodID) };
 
          try
          {
             SqlDataReader reader = _MicroCore.DBEngineMod.ExecuteReader(
                "sp_read_PaymentMethod",
                dbParams);
+            if (reader.Read())
+               outISObjectID = (int)reader["IDISObject"];
             reader.Close();
 
             ret_val = MicroCoreErrors.ferrOk;
@@ -62,7 +64,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         GetPaymentMethodLangDependantID(inpPaymentMethodID, ref outLangDependantID);
+         ret_val = GetPaymentMethodLangDependantID(inpPaymentMethodID, ref outLangDependantID);
 
          return ret_val;
       }
@@ -72,13 +74,15 @@ namespace Quaretix.ValleTra.MicroCore.Orders
          ref int outLangDependantID)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
-         SqlParameter[] dbParams = new SqlParameter[0];
+         SqlParameter[] dbParams = { new SqlParameter("@ID_payment_method", inpPaymentMethodID) };
 
          try
          {
             SqlDataReader reader = _MicroCore.DBEngineMod.ExecuteReader(
                "sp_read_PaymentMethod",
                dbParams);
+            if (reader.Read())
+               outLangDependantID = (int)reader["IDLanguageDependant"];
             reader.Close();
 
             ret_val = MicroCoreErrors.ferrOk;
@@ -123,7 +127,39 @@ namespace Quaretix.ValleTra.MicroCore.Orders
          ref PaymentMethodData outPaymentMethodData)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
+         SqlParameter[] dbParams = {
+            new SqlParameter("@external_ID", inpExternalID),
+            new SqlParameter("@ID_nest", inpNestID),
+            new SqlParameter("@ID_payment_method", inpPaymentMethodID) };
 
+         try
+         {
+            SqlDataReader reader = _MicroCore.DBEngineMod.ExecuteReader(
+               "sp_read_PaymentMethodByExternalID",
+               dbParams);
+            if (reader.Read())
+            {
+               // columns are named as the attribute fields; NULL leaves the field unset
+               outPaymentMethodData.PaymentMethod = new PaymentMethodAttributes();
+               foreach (System.Reflection.FieldInfo field in typeof(PaymentMethodAttributes).GetFields())
+                  if (reader[field.Name] != DBNull.Value)
+                     field.SetValue(outPaymentMethodData.PaymentMethod, reader[field.Name]);
+               ret_val = MicroCoreErrors.ferrOk;
+            }
+            reader.Close();
+         }
+         catch (Exception ex)
+         {
+            MessageLogRequest messageLogRequest = new MessageLogRequest();
+            messageLogRequest.Description = ex.Source;
+            messageLogRequest.Message = ex.Message;
+            messageLogRequest.Priority = 1;
+            messageLogRequest.LogFileID = LogFileIdentifier.logApp;
+            messageLogRequest.RequestType = LogRequestType.Error;
+            _MicroCore.LogObjectMod.WriteMessage(messageLogRequest);
+
+            ret_val = MicroCoreErrors.ferrDBException;
+         }
 
          return ret_val;
       }

@@ -1,3 +1,5 @@
+using System;
+using System.Data.SqlClient;
 using Quaretix.ValleTra.DatabaseLayer;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
@@ -46,14 +48,24 @@ namespace Quaretix.ValleTra.MicroCore.Orders
          int functionClassID = 0;
          short rightType = 0;
          short userHasRights = 0;
+         int isObjectID = 0;
          LoggedRequest loggedRequest = default(LoggedRequest);
+
+         _MicroCore.Orders.PaymentMethod.ReadPaymentMethodISObjectID(
+            inpPaymentMethodID,
+            ref isObjectID);
 
          AddMerchantAttrsToPayMethodSupplyFCID(ref functionClassID);
          AddMerchantAttrsToPayMethodSupplyRT(ref rightType);
 
+         _MicroCore.Users.Rights.RightsChecking.CheckRights(
+            functionClassID, isObjectID, rightType, inpSessionID,
+            ref outRefusalReason,
+            ref userHasRights);
+
          if (userHasRights == RightsResult.UserHasRights)
          {
-            AddMerchantAttrsToPaymentMethod(inpPaymentMethodID,
+            ret_val = AddMerchantAttrsToPaymentMethod(inpPaymentMethodID,
                inpPaymentMethodMerchantAttrs);
          }
 
@@ -85,7 +97,31 @@ namespace Quaretix.ValleTra.MicroCore.Orders
          PaymentMethodMerchantAttrsAttributes inpPaymentMethodMerchantAttrs)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
+         SqlParameter[] dbParams = {
+            new SqlParameter("@ID_payment_method", inpPaymentMethodID),
+            new SqlParameter("@name", inpPaymentMethodMerchantAttrs.Name),
+            new SqlParameter("@value", inpPaymentMethodMerchantAttrs.Value) };
 
+         try
+         {
+            _MicroCore.DBEngineMod.ExecuteProcedureNonQuery(
+               "sp_create_PaymentMethodMerchantAttrs",
+               dbParams);
+
+            ret_val = MicroCoreErrors.ferrOk;
+         }
+         catch (Exception ex)
+         {
+            MessageLogRequest messageLogRequest = new MessageLogRequest();
+            messageLogRequest.Description = ex.Source;
+            messageLogRequest.Message = ex.Message;
+            messageLogRequest.Priority = 1;
+            messageLogRequest.LogFileID = LogFileIdentifier.logApp;
+            messageLogRequest.RequestType = LogRequestType.Error;
+            _MicroCore.LogObjectMod.WriteMessage(messageLogRequest);
+
+            ret_val = MicroCoreErrors.ferrDBException;
+         }
 
          return ret_val;
       }

@@ -19,7 +19,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			int aErrorCode = 0;
 
 			SplitProductBaseData (inpProductBaseData, ref aProductBase);
-			StoreProductBase (aProductBase, ref outProductBaseID);
+			aErrorCode = StoreProductBase (aProductBase, ref outProductBaseID);
 
 			return aErrorCode;
 		}
@@ -48,7 +48,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
 			try 
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_ProductBase", aParams);
+				outProductBaseID = (int) _MicroCore.DBEngineMod.ExecuteScalar("sp_create_ProductBase", aParams);
 				aErrorCode = 4;
 			}
 			catch (Exception e)
@@ -73,7 +73,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			int aErrorCode = 0;
 
 			SplitProductBaseData (inpProductBaseData, ref aProductBase);
-			UpdateProductBase (aProductBase);
+			aErrorCode = UpdateProductBase (aProductBase);
 
 			return aErrorCode;
 		}
@@ -82,7 +82,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			SqlParameter[] aParams = new SqlParameter[8];			
+			SqlParameter[] aParams = new SqlParameter[9];			
 			aParams [0] = new SqlParameter ("@catalogue_number", DbType.AnsiStringFixedLength);
 			aParams [0].Value = inpProductBase.CatalogueNumber;
 			aParams [1] = new SqlParameter ("@type", DbType.Int16);
@@ -99,6 +99,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			aParams [6].Value = inpProductBase.AlwaysSeparatePack;
 			aParams [7] = new SqlParameter ("@all_in_one_pack", DbType.Int16);
 			aParams [7].Value = inpProductBase.AllInOnePack;
+			aParams [8] = new SqlParameter ("@ID_product_base", DbType.Int32);
+			aParams [8].Value = inpProductBase.IDProductBase;
 
 			try 
 			{
@@ -125,7 +127,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			DeleteProductBase (inpProductBaseID);
+			aErrorCode = DeleteProductBase (inpProductBaseID);
 
 			return aErrorCode;
 		}
@@ -134,11 +136,13 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			SqlParameter[] aParams = new SqlParameter[0];
+			SqlParameter[] aParams = new SqlParameter[1];
+			aParams [0] = new SqlParameter ("@ID_product_base", DbType.Int32);
+			aParams [0].Value = inpProductBaseID;
 
 			try 
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_", aParams);
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_ProductBase", aParams);
 				aErrorCode = 4;
 			}
 			catch (Exception e)
@@ -161,7 +165,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			StoreProductBaseLangAttrs (inpLanguageID, inpProductBaseID, inpProductBaseLangAttrs, ref outProductBaseLangAttrsID);
+			aErrorCode = StoreProductBaseLangAttrs (inpLanguageID, inpProductBaseID, inpProductBaseLangAttrs, ref outProductBaseLangAttrsID);
 
 			return aErrorCode;
 		}
@@ -170,7 +174,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			SqlParameter[] aParams = new SqlParameter[4];
+			SqlParameter[] aParams = new SqlParameter[6];
 			aParams [0] = new SqlParameter ("@name", DbType.AnsiStringFixedLength);
 			aParams [0].Value = inpProductBaseLangAttrs.Name;
 			aParams [1] = new SqlParameter ("@keywords", DbType.AnsiStringFixedLength);
@@ -179,10 +183,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			aParams [2].Value = inpProductBaseLangAttrs.Description;
 			aParams [3] = new SqlParameter ("@enhanced_description", DbType.String);
 			aParams [3].Value = inpProductBaseLangAttrs.EnhancedDescription;
+			aParams [4] = new SqlParameter ("@ID_language", DbType.Int32);
+			aParams [4].Value = inpLanguageID;
+			aParams [5] = new SqlParameter ("@ID_product_base", DbType.Int32);
+			aParams [5].Value = inpProductBaseID;
 			
 			try 
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_ProductBaseLangAttrs", aParams);
+				outProductBaseLangAttrsID = (int) _MicroCore.DBEngineMod.ExecuteScalar("sp_create_ProductBaseLangAttrs", aParams);
 				aErrorCode = 4;
 			}
 			catch (Exception e)
@@ -205,7 +213,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			DeleteProductBaseLangAttrs (inpLanguageID, inpProductBaseID);
+			aErrorCode = DeleteProductBaseLangAttrs (inpLanguageID, inpProductBaseID);
 
 			return aErrorCode;
 		}
@@ -214,11 +222,15 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			SqlParameter[] aParams = new SqlParameter[0];
+			SqlParameter[] aParams = new SqlParameter[2];
+			aParams [0] = new SqlParameter ("@ID_language", DbType.Int32);
+			aParams [0].Value = inpLanguageID;
+			aParams [1] = new SqlParameter ("@ID_product_base", DbType.Int32);
+			aParams [1].Value = inpProductBaseID;
 
 			try 
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_", aParams);
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_ProductBaseLangAttrs", aParams);
 				aErrorCode = 4;
 			}
 			catch (Exception e)
@@ -240,6 +252,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		private int SplitProductBaseData(ProductBaseData inpProductBaseData, ref ProductBaseAttributes outProductBase)
 		{
 			int aErrorCode = 0;
+
+			outProductBase = inpProductBaseData.ProductBase;
 
 			return aErrorCode;
 		}

@@ -102,6 +102,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
+			Bases.ISObjectData aISObjectData = null;
+			ProductAttributes aProduct = null;
+			ProductBaseData aProductBaseData = default(ProductBaseData);
+			URLReferenceHolderData aURLReferenceHolderData = default(URLReferenceHolderData);
+
+			SplitProductData (inpProductData, ref aISObjectData, ref aProduct, ref aProductBaseData, ref aURLReferenceHolderData);
+			aErrorCode = UpdateProduct (aProduct);
+
 			return aErrorCode;
 		}
 
@@ -109,7 +117,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			SqlParameter[] aParams = new SqlParameter[30];
+			SqlParameter[] aParams = new SqlParameter[29];
 			aParams [0] = new SqlParameter ("@thumbnail", DbType.AnsiStringFixedLength);
 			aParams [0].Value = inpProduct.Thumbnail;
 			aParams [1] = new SqlParameter ("@picture", DbType.AnsiStringFixedLength);
@@ -150,6 +158,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			aParams [18].Value = inpProduct.Sign3;
 			aParams [19] = new SqlParameter ("@ID_product_base", DbType.Int32);
 			aParams [19].Value = inpProduct.IDProductBase;
+			aParams [20] = new SqlParameter ("@ID_product", DbType.Int32);
+			aParams [20].Value = inpProduct.IDProduct;
 			aParams [21] = new SqlParameter ("@ID_storeroom", DbType.Int32);
 			aParams [21].Value = inpProduct.IDStoreroom;
 			aParams [22] = new SqlParameter ("@ID_supplier", DbType.Int32);
@@ -204,7 +214,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
 			if (aAssemblyID != 0)
 				_MicroCore.Catalogue.Products.ProductAssembly.DeleteProductAssembly(aAssemblyID);
-			DeleteProduct(inpProductID);
+			aErrorCode = DeleteProduct(inpProductID);
 			_MicroCore.Catalogue.URLReferenceHolder.DeleteURLReferenceHolderData(aURLReferenceHolderID);
 			_MicroCore.Catalogue.Products.ProductBase.DeleteProductBaseData(aProductBaseID);
 
@@ -215,11 +225,13 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		{
 			int aErrorCode = 0;
 
-			SqlParameter[] aParams = new SqlParameter[0];
+			SqlParameter[] aParams = new SqlParameter[1];
+			aParams [0] = new SqlParameter ("@ID_product", DbType.Int32);
+			aParams [0].Value = inpProductID;
 
 			try 
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_", aParams);
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_Product", aParams);
 				aErrorCode = 4;
 			}
 			catch (Exception e)
@@ -244,6 +256,11 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 		private int SplitProductData(ProductData inpProductData, ref Bases.ISObjectData outISObjectData, ref ProductAttributes outProduct , ref ProductBaseData outProductBaseData , ref URLReferenceHolderData outURLReferenceHolderData)
 		{
 			int aErrorCode = 0;
+
+			outISObjectData = inpProductData.ISObjectData;
+			outProduct = inpProductData.Product;
+			outProductBaseData = inpProductData.ProductBaseData;
+			outURLReferenceHolderData = inpProductData.URLReferenceHolderData;
 
 			return aErrorCode;
 		}

@@ -43,7 +43,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			object oCacheFunctionRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreISObjectRight + "_" + inpFunctionClassID.ToString().ToUpper(), inpIDISObject.ToString(), inpAccountID, 0, 0, 0, 0);
 			if(oCacheFunctionRight != null && oCacheFunctionRight is bool)
 			{
-				outResult = Convert.ToBoolean(0);
+				outResult = Convert.ToBoolean(oCacheFunctionRight);
 				result = RESULT_STATE.FINISHED;
 			}
 			else
@@ -52,7 +52,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				oCacheFunctionRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreFunctionRight, inpFunctionClassID.ToString().ToUpper(), inpAccountID, 0, 0, 0, 0);
 				if(oCacheFunctionRight != null && oCacheFunctionRight is bool)
 				{
-					FuncRight = Convert.ToBoolean(0);
+					FuncRight = Convert.ToBoolean(oCacheFunctionRight);
 					CacheFunction = true;
 				}
 
@@ -100,7 +100,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				}
 
 				if(result == RESULT_STATE.FINISHED)
-					_MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreFunctionRight, inpFunctionID.ToString(), outResult, inpAccountID,  0, 0, 0, 0, 3, System.DateTime.Now.AddMinutes(30));
+					_MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreISObjectRight + "_" + inpFunctionID.ToString().ToUpper(), inpIDISObject.ToString(), outResult, inpAccountID,  0, 0, 0, 0, 3, System.DateTime.Now.AddMinutes(30));
 				
 			}
 			catch(Exception exc)
@@ -193,15 +193,18 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			SqlDataReader locReader = null;
 
 			// Procurement: Optimize functionality, by caching GetFunction results in transaction context
-			object oCacheObjectRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreISObjectRight + "_" + locFunctionRight.ToString(), inpIDISObject.ToString(), inpAccountID, 0, 0, 0, 0);
+			object oCacheObjectRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreISObjectRight + "_" + inpRightType.ToString(), inpIDISObject.ToString(), inpAccountID, 0, 0, 0, 0);
 			if(oCacheObjectRight != null && oCacheObjectRight is short)
-				outResult = Convert.ToInt16(0);
+			{
+				outResult = Convert.ToInt16(oCacheObjectRight);
+				result = RESULT_STATE.FINISHED;
+			}
 			else
 			{
 				oCacheObjectRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreFunctionRight, inpFunctionID.ToString(), inpAccountID, 0, 0, 0, 0);
 				if(oCacheObjectRight != null && oCacheObjectRight is short)
 				{
-					locFunctionRight = Convert.ToInt16(0);
+					locFunctionRight = Convert.ToInt16(oCacheObjectRight);
 					if(locFunctionRight == 1)
 						locCacheFuncRight = true;
 				}
@@ -237,13 +240,16 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			// Procurement: Optimize functionality, by caching GetFunction results in transaction context
 			object oCacheObjectRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreISObjectRight + "_" + inpRightType.ToString(), inpIDISObject.ToString(), inpAccountID, 0, 0, 0, 0);
 			if(oCacheObjectRight != null && oCacheObjectRight is short)
-				outResult = Convert.ToInt16(0);
+			{
+				outResult = Convert.ToInt16(oCacheObjectRight);
+				result = RESULT_STATE.FINISHED;
+			}
 			else
 			{
 				oCacheObjectRight = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreFunctionRight, inpFunctionID.ToString(), inpAccountID, 0, 0, 0, 0);
 				if(oCacheObjectRight != null && oCacheObjectRight is short)
 				{
-					locFunctionRight = Convert.ToInt16(0);
+					locFunctionRight = Convert.ToInt16(oCacheObjectRight);
 					if(locFunctionRight == 1)
 						locCacheFuncRight = true;
 				}
@@ -316,8 +322,8 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 						outResult = 0;
 					
 					// pro FC a ob
-					_MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreFunctionRight, inpFunctionID.ToString(), locFunctionRight, inpAccountID,  0, 0, 0, 0, 2, System.DateTime.Now.AddMinutes(30));
-					_MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreISObjectRight + "_" + inpIDISObject.ToString(), inpFunctionID.ToString(), locFunctionRight, inpAccountID,  0, 0, 0, 0, 2, System.DateTime.Now.AddMinutes(30));
+					_MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreFunctionRight, inpFunctionID.ToString(), Convert.ToInt16(locFunctionRight), inpAccountID,  0, 0, 0, 0, 2, System.DateTime.Now.AddMinutes(30));
+					_MicroCore.CacheMod.Add(CacheObjectTypes.MicroCoreISObjectRight + "_" + inpRightType.ToString(), inpIDISObject.ToString(), outResult, inpAccountID,  0, 0, 0, 0, 2, System.DateTime.Now.AddMinutes(30));
 					
 					result = RESULT_STATE.FINISHED;
 				}

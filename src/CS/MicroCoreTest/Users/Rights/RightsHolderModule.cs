@@ -63,21 +63,21 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		public int AddRightsToISObjectToRightsHolder(int inpISObjectID, int inpRightsHolderID, RightsToISObject inpRightsToISObject, ref int outRightsToISObjectID)
 		{
 			int result = 0;
-			_MicroCore.Users.Rights.RightsToISObject.StoreRightsToISObject(inpISObjectID, inpRightsHolderID, inpRightsToISObject, ref outRightsToISObjectID);
+			result = _MicroCore.Users.Rights.RightsToISObject.StoreRightsToISObject(inpISObjectID, inpRightsHolderID, inpRightsToISObject, ref outRightsToISObjectID);
 			return result;
 		}
 
 		public int ReadRightsHolderRightsToISObject(int inpISObjectID, int inpRightsHolderID, ref RightsToISObject outRightsToISObject)
 		{
 		    int result = 0;
-			_MicroCore.Users.Rights.RightsToISObject.GetRightsToISObject(inpISObjectID, inpRightsHolderID, ref outRightsToISObject);
+			result = _MicroCore.Users.Rights.RightsToISObject.GetRightsToISObject(inpISObjectID, inpRightsHolderID, ref outRightsToISObject);
  			return result;
 		}
 	
 		public int UpdateRightsHolderRghtsToISObject(int inpISObjectID, int inpRightsHolderID, RightsToISObject inpRightsToISObject)
 		{
 			int result = 0;
-			_MicroCore.Users.Rights.RightsToISObject.UpdateRightsToISObject(inpISObjectID, inpRightsHolderID, inpRightsToISObject);
+			result = _MicroCore.Users.Rights.RightsToISObject.UpdateRightsToISObject(inpISObjectID, inpRightsHolderID, inpRightsToISObject);
 
 			return result;
 		}
@@ -97,11 +97,39 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		public RESULT_STATE ReadRightHolderRights(int IDUserAccount, int inpIDRightsHolder, ref ArrayList locList , string OrderSql)
 		{
             int count = 0;
-			return  ReadRightHolderRightsData(IDUserAccount, inpIDRightsHolder,ref locList, string.Empty, ref count,false);
+			return  ReadRightHolderRightsData(IDUserAccount, inpIDRightsHolder,ref locList, OrderSql, ref count,false);
 		}
 		private RESULT_STATE ReadRightHolderRightsData(int IDUserAccount, int inpIDRightsHolder, ref ArrayList outList , string OrderSql ,ref int outCount, bool readOnlyCount )
 		{
 			RESULT_STATE result = RESULT_STATE.INITIALIZED;
+			SqlParameter[] parameters = new SqlParameter[2];
+			parameters[0] = new SqlParameter("@IDRightsHolder", SqlDbType.Int);
+			parameters[0].Value = inpIDRightsHolder;
+			parameters[1] = new SqlParameter("@OrderSql", SqlDbType.NVarChar);
+			parameters[1].Value = OrderSql;
+			SqlDataReader locReader = null;
+			try
+			{
+				locReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_RightsHolderRights", parameters);
+				outCount = 0;
+				while (locReader.Read())
+				{
+					outCount++;
+					if (!readOnlyCount)
+						outList.Add(RightsToISObjectModule.ReadRightsToISObject(locReader));
+				}
+				result = RESULT_STATE.FINISHED;
+			}
+			catch(Exception exc)
+			{
+				_MicroCore.WriteError(exc, 1);
+				result = RESULT_STATE.SQL_QUERY_ERROR;
+			}
+			finally
+			{
+				if (locReader != null)
+					locReader.Close();
+			}
 			return result;
 		}
 	}

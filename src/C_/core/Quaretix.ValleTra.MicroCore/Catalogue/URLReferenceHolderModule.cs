@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using Quaretix.ValleTra.Misc.Logging;
 
@@ -28,7 +29,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       URLReferenceHolder urlReferenceHolder = default(URLReferenceHolder);
 
       SplitURLReferenceHolderData(inpURLReferenceHolderData, ref urlReferenceHolder);
-      StoreURLReferenceHolder(urlReferenceHolder, ref outURLReferenceHolderID);
+      ret = StoreURLReferenceHolder(urlReferenceHolder, ref outURLReferenceHolderID);
 
       return ret;
     }
@@ -38,7 +39,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       SqlParameter[] sqlParams = new SqlParameter[0];
 
       try {
-        _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_URLReferenceHolder", sqlParams);
+        outURLReferenceHolderID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_URLReferenceHolder", sqlParams);
         ret = 4;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
@@ -85,17 +86,18 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
     public int DeleteURLReferenceHolderData(int inpURLReferenceHolderID) {
       int ret = 0;
 
-      DeleteURLReferenceHolder(inpURLReferenceHolderID);
+      ret = DeleteURLReferenceHolder(inpURLReferenceHolderID);
 
       return ret;
     }
     private int DeleteURLReferenceHolder(int inpURLReferenceHolderID) {
       int ret = 0;
 
-      SqlParameter[] sqlParams = new SqlParameter[0];
+      SqlParameter[] sqlParams = new SqlParameter[1];
+      sqlParams[0] = new SqlParameter("@ID_URL_reference_holder", DbType.Int32); sqlParams[0].Value = inpURLReferenceHolderID;
 
       try {
-        _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_", sqlParams);
+        _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_URLReferenceHolder", sqlParams);
         ret = 4;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
@@ -115,7 +117,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
     public int AddURLReferToURLReferenceHolder(URLReference inpURLReference, int inpURLReferenceHolderID, ref int outURLReferenceID) {
       int ret = 0;
 
-      _MicroCore.Catalogue.URLReference.StoreURLReference(inpURLReference, inpURLReferenceHolderID, ref outURLReferenceID);
+      ret = _MicroCore.Catalogue.URLReference.StoreURLReference(inpURLReference, inpURLReferenceHolderID, ref outURLReferenceID);
 
       return ret;
     }
@@ -131,6 +133,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
     ///</returns>
     private int SplitURLReferenceHolderData(URLReferenceHolderData inpURLReferenceHolderData, ref URLReferenceHolder outURLReferenceHolder) {
       int ret = 0;
+      outURLReferenceHolder = inpURLReferenceHolderData.URLReferenceHolder;
       return ret;
     }
     #endregion // not interface request hendlers

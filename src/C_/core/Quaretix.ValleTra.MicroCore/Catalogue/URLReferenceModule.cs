@@ -48,9 +48,9 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       sqlParams[0] = new SqlParameter("@icon", DbType.AnsiStringFixedLength); sqlParams[0].Value = inpURLReference.Icon;
       sqlParams[1] = new SqlParameter("@reference_type", DbType.Int16); sqlParams[1].Value = inpURLReference.ReferenceType;
       sqlParams[2] = new SqlParameter("@display_text", DbType.Int16); sqlParams[2].Value = inpURLReference.DisplayText;
-      sqlParams[3] = new SqlParameter("@ID_URL_reference_holder", DbType.Int32); sqlParams[3].Value = inpURLReference.IDURLReferenceHolder;
+      sqlParams[3] = new SqlParameter("@ID_URL_reference_holder", DbType.Int32); sqlParams[3].Value = inpURLReferenceHolderID;
       try {
-        _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_URLReference", sqlParams);
+        outURLReferenceID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_URLReference", sqlParams);
         ret = 4;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
@@ -98,11 +98,13 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
     private int StoreURLReferenceLangAttrs(int inpLanguageID, int inpURLReferenceID, URLReferenceLangAttrs inpURLReferenceLangAttrs, ref int outURLReferenceLangAttrsID) {
       int ret = 0;
 
-      SqlParameter[] sqlParams = new SqlParameter[2];
+      SqlParameter[] sqlParams = new SqlParameter[4];
       sqlParams[0] = new SqlParameter("@description", DbType.AnsiStringFixedLength); sqlParams[0].Value = inpURLReferenceLangAttrs.Description;
       sqlParams[1] = new SqlParameter("@URL_address", DbType.AnsiStringFixedLength); sqlParams[1].Value = inpURLReferenceLangAttrs.URLAddress;
+      sqlParams[2] = new SqlParameter("@ID_language", DbType.Int32); sqlParams[2].Value = inpLanguageID;
+      sqlParams[3] = new SqlParameter("@ID_URL_reference", DbType.Int32); sqlParams[3].Value = inpURLReferenceID;
       try {
-        _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_URLReferenceLangAttrs", sqlParams);
+        outURLReferenceLangAttrsID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_URLReferenceLangAttrs", sqlParams);
         ret = 4;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
@@ -150,7 +152,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
     public int AddLangAttrsToURLReferenceRequest(int inpLanguageID, int inpURLReferenceID, URLReferenceLangAttrs inpURLReferenceLangAttrs, ref int outURLReferenceLangAttrsID) {
       int ret = 0;
 
-      StoreURLReferenceLangAttrs(inpLanguageID, inpURLReferenceID, inpURLReferenceLangAttrs, ref outURLReferenceLangAttrsID);
+      ret = StoreURLReferenceLangAttrs(inpLanguageID, inpURLReferenceID, inpURLReferenceLangAttrs, ref outURLReferenceLangAttrsID);
 
       return ret;
     }

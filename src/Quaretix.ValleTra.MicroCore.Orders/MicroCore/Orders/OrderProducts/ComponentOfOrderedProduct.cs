@@ -45,7 +45,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         GetCmpOfOrderedProdProductBaseID(inpCompOfOrderedProductID,
+         ret_val = GetCmpOfOrderedProdProductBaseID(inpCompOfOrderedProductID,
             ref outProductBaseID);
 
          return ret_val;
@@ -56,13 +56,15 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          ref int outProductBaseID)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
-         SqlParameter[] dbParams = new SqlParameter[0];
+         SqlParameter[] dbParams = { new SqlParameter("@ID_component_of_ordered_product", inpCompOfOrderedProductID) };
 
          try
          {
             SqlDataReader reader = _MicroCore.DBEngineMod.ExecuteReader(
                "sp_read_ComponentOfOrderedProduct",
                dbParams);
+            if (reader.Read())
+               outProductBaseID = (int)reader["ID_product_base"];
             reader.Close();
 
             ret_val = MicroCoreErrors.ferrOk;
@@ -111,7 +113,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
             orderedProductBaseData,
             ref orderedProductBaseID);
 
-         StoreComponentOfOrderedProduct(
+         ret_val = StoreComponentOfOrderedProduct(
             componentOfOrderedProduct,
             orderedProductBaseID,
             inpOrderedProductID,
@@ -132,17 +134,21 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          int ret_val = MicroCoreErrors.ferrDBRecord;
          SqlParameter[] dbParams = new SqlParameter[4];
 
+            dbParams[0] = new SqlParameter("@ID_product_base", DbType.Int32);
+            dbParams[0].Value = inpProductBaseID;
+            dbParams[1] = new SqlParameter("@ID_component_of_product", DbType.Int32);
+            dbParams[1].Value = inpComponentOfOrderedProduct.IDComponentOfProduct;
             dbParams[2] = new SqlParameter("@ID_ordered_product_base",
                DbType.Int32);
-            dbParams[2].Value = inpComponentOfOrderedProduct.IDOrderedProductBase;
+            dbParams[2].Value = inpOrderedProductBaseID;
             dbParams[3] = new SqlParameter("@ID_ordered_product", DbType.Int32);
-            dbParams[3].Value = inpComponentOfOrderedProduct.IDOrderedProduct;
+            dbParams[3].Value = inpOrderedProductID;
 
          try
          {
-            _MicroCore.DBEngineMod.ExecuteProcedureNonQuery(
+            outCompOfOrderedProductID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar(
                "sp_create_ComponentOfOrderedProduct",
-               dbParams);
+               dbParams));
 
             ret_val = MicroCoreErrors.ferrOk;
          }
@@ -175,7 +181,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          ReadCmpOfOrderedProdProductBaseID(inpCompOfOrderedProductID,
             ref productBaseID);
 
-         _MicroCore.Catalogue.Products.ProductBase.AddLangAttrsToProductBase(
+         ret_val = _MicroCore.Catalogue.Products.ProductBase.AddLangAttrsToProductBase(
             inpLanguageID,
             productBaseID,
             inpProductBaseLangAttrs,
@@ -191,6 +197,10 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          ref ProductBaseData outProductBaseData)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
+
+         outComponentOfOrderedProduct = inpCompOfOrderedProductData.ComponentOfOrderedProduct;
+         outOrderedProductBaseData = inpCompOfOrderedProductData.OrderedProductBaseData;
+         outProductBaseData = inpCompOfOrderedProductData.ProductBaseData;
 
          return ret_val;
       }

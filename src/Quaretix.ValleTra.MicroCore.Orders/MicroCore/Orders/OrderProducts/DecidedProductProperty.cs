@@ -53,7 +53,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         StoreDecidedProductProperty(inpDecidedProductProperty,
+         ret_val = StoreDecidedProductProperty(inpDecidedProductProperty,
             inpOrderedProductBaseID,
             inpPropertyID);
 
@@ -67,7 +67,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          int inpPropertyID)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
-         SqlParameter[] dbParams = new SqlParameter[4];
+         SqlParameter[] dbParams = new SqlParameter[6];
          dbParams[0] = new SqlParameter("@chosen_date_value", DbType.DateTime);
          dbParams[0].Value = inpDecidedProductProperty.ChosenDateValue;
          dbParams[1] = new SqlParameter("@chosen_float_value", DbType.Double);
@@ -76,6 +76,10 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          dbParams[2].Value = inpDecidedProductProperty.ChosenBoolValue;
          dbParams[3] = new SqlParameter("@charge", DbType.Double);
          dbParams[3].Value = inpDecidedProductProperty.Charge;
+         dbParams[4] = new SqlParameter("@ID_ordered_product_base", DbType.Int32);
+         dbParams[4].Value = inpOrderedProductBaseID;
+         dbParams[5] = new SqlParameter("@ID_property", DbType.Int32);
+         dbParams[5].Value = inpPropertyID;
 
          try
          {
@@ -106,7 +110,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         DeleteDecidedProductProperty(inpDecidedProductPropertyID);
+         ret_val = DeleteDecidedProductProperty(inpDecidedProductPropertyID);
 
          return ret_val;
       }
@@ -115,11 +119,11 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
       private int DeleteDecidedProductProperty(int inpDecidedProductPropertyID)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
-         SqlParameter[] dbParams = new SqlParameter[0];
+         SqlParameter[] dbParams = { new SqlParameter("@ID_decided_product_property", inpDecidedProductPropertyID) };
 
          try
          {
-            _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_",
+            _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_DecidedProductProperty",
                dbParams);
 
             ret_val = MicroCoreErrors.ferrOk;

@@ -57,7 +57,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         GetOrderedProductProductBaseID(inpOrderedProductID, ref
+         ret_val = GetOrderedProductProductBaseID(inpOrderedProductID, ref
             outProductBaseID);
 
          return ret_val;
@@ -68,13 +68,15 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          ref int outProductBaseID)
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
-         SqlParameter[] dbParams = new SqlParameter[0];
+         SqlParameter[] dbParams = { new SqlParameter("@ID_ordered_product", inpOrderedProductID) };
 
          try
          {
             SqlDataReader reader = _MicroCore.DBEngineMod.ExecuteReader
                ("sp_read_OrderedProduct",
                dbParams);
+            if (reader.Read())
+               outProductBaseID = (int)reader["ID_product_base"];
             reader.Close();
 
             ret_val = MicroCoreErrors.ferrOk;
@@ -183,7 +185,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
       {
          int ret_val = MicroCoreErrors.ferrDBRecord;
 
-         _MicroCore.Orders.OrderProducts.ComponentOfOrderedProduct.StoreComponentOfOrderedProductData(inpCompOfOrderedProductData, inpOrderedProductID, ref outCompOfOrderedProductID);
+         ret_val = _MicroCore.Orders.OrderProducts.ComponentOfOrderedProduct.StoreComponentOfOrderedProductData(inpCompOfOrderedProductData, inpOrderedProductID, ref outCompOfOrderedProductID);
 
          return ret_val;
       }

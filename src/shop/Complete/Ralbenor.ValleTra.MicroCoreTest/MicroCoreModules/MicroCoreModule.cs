@@ -36,6 +36,7 @@ namespace Quaretix.ValleTra.MicroCore
 		private LoggedRequestModule			_LoggedRequest		= null;
 	    private LangDependantModule			_LangDependant		= null;
         private CacheModule                 _Cache              = null;
+        private LayoutModule                _Layout             = null;
 
         public CacheManager CacheMod
 		{
@@ -193,6 +194,15 @@ namespace Quaretix.ValleTra.MicroCore
             }
         }
 
+        public LayoutModule Layout
+        {
+            get
+            {
+                if (_Layout == null) _Layout = new LayoutModule(this);
+                return _Layout;
+            }
+        }
+
         //------------------------------------------------------------
         //				D E S T R U C T O R
         //------------------------------------------------------------
@@ -207,6 +217,7 @@ namespace Quaretix.ValleTra.MicroCore
 			  if (_LoggedRequest != null)_LoggedRequest    = null;
 			  if (_LangDependant != null)_LangDependant    = null;
               if (_Cache != null) _Cache                   = null;
+              if (_Layout != null) _Layout                 = null;
         }
         //---
 

@@ -31,7 +31,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
       OrderedProductBaseAttributes orderedProductBase = new OrderedProductBaseAttributes();
 
       SplitOrderedProductBaseData(inpOrderedProductBaseData, ref orderedProductBase);
-      StoreOrderedProductBase(orderedProductBase, ref outOrderedProductBaseID);
+      ret = StoreOrderedProductBase(orderedProductBase, ref outOrderedProductBaseID);
 
       return ret;
     }
@@ -71,7 +71,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
       sqlParams[8] = new SqlParameter("@ID_VAT_rate", DbType.Int32); sqlParams[8].Value = inpOrderedProductBase.IDVATRate;
       sqlParams[9] = new SqlParameter("@ID_storeroom", DbType.Int32); sqlParams[9].Value = inpOrderedProductBase.IDStoreroom;
       try {
-        _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_OrderedProductBase", sqlParams);
+        outOrderedProductBaseID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_OrderedProductBase", sqlParams));
         ret = 4;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
@@ -99,6 +99,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
     /// </returns>
     private int SplitOrderedProductBaseData(OrderedProductBaseData inpOrderedProductBaseData, ref OrderedProductBaseAttributes outOrderedProductBase) {
       int ret = 0;
+      outOrderedProductBase = inpOrderedProductBaseData.OrderedProductBase;
       return ret;
     }
     #endregion // not interface request hendlers

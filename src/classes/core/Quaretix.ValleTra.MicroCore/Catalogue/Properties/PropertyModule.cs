@@ -109,7 +109,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
     public int ReadPropertyLangDependantID(int inpPropertyID, ref int outLangDependantID)
     {
       int ret = 0;
-      GetPropertyLangDependantID(inpPropertyID, ref outLangDependantID);
+      ret = GetPropertyLangDependantID(inpPropertyID, ref outLangDependantID);
       return ret;
     }
 
@@ -147,6 +147,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
 
     	try {
         SqlDataReader sqlDataReader = (SqlDataReader)_MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
+        if (sqlDataReader.Read())
+          outLangDependantID = sqlDataReader.GetInt32(2);
         sqlDataReader.Close();
     		ret = 4;
       } catch (Exception exc) {
@@ -196,7 +198,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
     public int ReadPropertyISObjectID(int inpPropertyID, ref int outISObjectID)
     {
       int ret = 0;
-      GetPropertyISEntityID(inpPropertyID, ref outISObjectID);
+      ret = GetPropertyISEntityID(inpPropertyID, ref outISObjectID);
       return ret;
     }
 
@@ -234,6 +236,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
 
     	try {
         SqlDataReader sqlDataReader = (SqlDataReader)_MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
+        if (sqlDataReader.Read())
+          outISObjectID = sqlDataReader.GetInt32(1);
         sqlDataReader.Close();
     		ret = 4;
       } catch (Exception exc) {
@@ -282,7 +286,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
     public int ReadPropertyPropertyBaseID(int inpPropertyID, ref int outPropertyBaseID)
     {
       int ret = 0;
-      GetPropertyPropertyBaseID(inpPropertyID, ref outPropertyBaseID);
+      ret = GetPropertyPropertyBaseID(inpPropertyID, ref outPropertyBaseID);
       return ret;
     }
 
@@ -320,7 +324,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
 
     	try {
         SqlDataReader sqlDataReader = (SqlDataReader)_MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
-        outPropertyBaseID = sqlDataReader.GetInt32(5);
+        if (sqlDataReader.Read())
+          outPropertyBaseID = sqlDataReader.GetInt32(5);
         sqlDataReader.Close();
     		ret = 4;
       } catch (Exception exc) {

@@ -29,7 +29,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
         {
             int rtRes = (int)ReturnStates.INITIALIZED;
 
-            GetDeliveryMethodISObjectID(inpDeliveryMethodID, ref outISObjectID);
+            rtRes = GetDeliveryMethodISObjectID(inpDeliveryMethodID, ref outISObjectID);
 
             return rtRes;
         }
@@ -43,12 +43,14 @@ namespace Quaretix.ValleTra.MicroCore.Orders
         private int GetDeliveryMethodISObjectID(int inpDeliveryMethodID, ref int outISObjectID)
         {
             int rtRes = (int)ReturnStates.INITIALIZED;
-            SqlParameter[] SqlParams = new SqlParameter[] { };
+            SqlParameter[] SqlParams = new SqlParameter[] { new SqlParameter("@ID_delivery_method", inpDeliveryMethodID) };
 
             try
             {
                 SqlDataReader SqlDR = _MicroCore.DBEngineMod.ExecuteReader("sp_read_DeliveryMethod", SqlParams);
 
+                if (SqlDR.Read())
+                    outISObjectID = (int)SqlDR["IDISObject"];
                 SqlDR.Close();
                 rtRes = (int)ReturnStates.FINISHED;
             }

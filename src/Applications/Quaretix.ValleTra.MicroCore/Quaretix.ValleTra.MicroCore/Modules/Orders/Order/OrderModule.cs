@@ -145,7 +145,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
         {
             int rtRes = (int)ReturnStates.INITIALIZED;
 
-            GetOrderISObjectID(inpOrderID, ref outISObjectID);
+            rtRes = GetOrderISObjectID(inpOrderID, ref outISObjectID);
 
             return rtRes;
         }
