@@ -1,4 +1,4 @@
-// Byte-level TDS helpers: reading request payloads (RPC parameters) and writing response tokens and values.
+// Part of the SQL Server stand-in (see Program.cs). Byte-level TDS helpers: reading request payloads (RPC parameters) and writing response tokens and values.
 using System;
 using System.Buffers.Binary;
 using System.Globalization;

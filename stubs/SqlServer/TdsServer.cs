@@ -1,4 +1,4 @@
-// Accepts TDS clients on 127.0.0.1 and runs one TdsSession (with its own PostgreSQL connection) per client.
+// Part of the SQL Server stand-in (see Program.cs). Accepts TDS clients on 127.0.0.1 and runs one TdsSession (with its own PostgreSQL connection) per client.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;

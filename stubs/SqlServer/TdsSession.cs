@@ -1,4 +1,4 @@
-// One client connection: reads TDS messages, runs them on its own PostgreSQL connection and writes the TDS answer.
+// Part of the SQL Server stand-in (see Program.cs). One client connection: reads TDS messages, runs them on its own PostgreSQL connection and writes the TDS answer.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

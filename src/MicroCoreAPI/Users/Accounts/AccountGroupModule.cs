@@ -10,9 +10,5 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// </para>
 	/// </remarks>
 	public partial class AccountGroupModule {
-        /// <summary>
-        /// inicializace
-        /// </summary>
-        /// <param name="inMicroCoreModule"></param>
     }
 }

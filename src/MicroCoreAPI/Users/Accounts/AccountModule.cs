@@ -18,11 +18,5 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// </remarks>
 	public partial class AccountModule {
 
-		#region Konstruktory
-		/// <summary>
-		/// inicializace
-		/// </summary>
-		/// <param name="inMicroCoreModule"></param>
-		#endregion
     }
 }

@@ -14,9 +14,5 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts {
 	/// </para>
 	/// </remarks>
 	public partial class AccountRequestsModule {
-        /// <summary>
-        /// iniciacizace
-        /// </summary>
-        /// <param name="inMicroModule"></param>
 	}
 }
