@@ -8,7 +8,9 @@ namespace Quaretix.ValleTra.DatabaseLayer
 	// Runs stored procedures and SQL text on one SQL Server session.
 	// The instance keeps a single open connection: symmetric keys opened by
 	// OPEN SYMMETRIC KEY and a running transaction are session state.
-	// Readers are returned open; the caller closes them (one open reader at a time).
+	// Readers are returned open; the caller closes them (one open reader at a time:
+	// a reader still open when the next command starts is closed then).
+	// Parameter values equal to INT_NULL_VALUE / DATETIME_NULL_VALUE go as NULL.
 	// SqlException reaches the caller unchanged.
 	public class DBEngine
 	{
@@ -20,6 +22,8 @@ namespace Quaretix.ValleTra.DatabaseLayer
 		private readonly object _Lock = new object();
 		private SqlConnection _Connection = null;
 		private SqlTransaction _Transaction = null;
+		private SqlCommand _ReaderCommand = null;
+		private SqlDataReader _Reader = null;
 
 		public DBEngine(string connectionString)
 		{
@@ -30,36 +34,36 @@ namespace Quaretix.ValleTra.DatabaseLayer
 
 		public SqlDataReader ExecuteReader(string procName, SqlParameter[] prms)
 		{
-			return CreateCommand(CommandType.StoredProcedure, procName, prms).ExecuteReader();
+			return _Reader = CreateReaderCommand(CommandType.StoredProcedure, procName, prms).ExecuteReader();
 		}
 
 		public SqlDataReader ExecuteReader(CommandType type, string text, SqlParameter[] prms)
 		{
-			return CreateCommand(type, text, prms).ExecuteReader();
+			return _Reader = CreateReaderCommand(type, text, prms).ExecuteReader();
 		}
 
 		// name is the caller's label of the query (procedure or QueryConfig name)
 		public SqlDataReader ExecuteReaderTypedParams(string name, CommandType type, string text, SqlParameter[] prms)
 		{
-			return CreateCommand(type, text, prms).ExecuteReader();
+			return _Reader = CreateReaderCommand(type, text, prms).ExecuteReader();
 		}
 
 		public async Task<SqlDataReader> ExecuteReaderAsync(string procName, SqlParameter[] prms)
 		{
-			SqlCommand cmd = CreateCommand(CommandType.StoredProcedure, procName, prms);
-			return await cmd.ExecuteReaderAsync();
+			SqlCommand cmd = CreateReaderCommand(CommandType.StoredProcedure, procName, prms);
+			return _Reader = await cmd.ExecuteReaderAsync();
 		}
 
 		public async Task<SqlDataReader> ExecuteReaderAsync(string name, CommandType type, string text, SqlParameter[] prms)
 		{
-			SqlCommand cmd = CreateCommand(type, text, prms);
-			return await cmd.ExecuteReaderAsync();
+			SqlCommand cmd = CreateReaderCommand(type, text, prms);
+			return _Reader = await cmd.ExecuteReaderAsync();
 		}
 
 		public async Task<SqlDataReader> ExecuteReaderAsync(CommandType type, string text, SqlParameter[] prms)
 		{
-			SqlCommand cmd = CreateCommand(type, text, prms);
-			return await cmd.ExecuteReaderAsync();
+			SqlCommand cmd = CreateReaderCommand(type, text, prms);
+			return _Reader = await cmd.ExecuteReaderAsync();
 		}
 
 		#endregion
@@ -208,14 +212,52 @@ namespace Quaretix.ValleTra.DatabaseLayer
 
 		private SqlCommand CreateCommand(CommandType type, string text, SqlParameter[] prms)
 		{
+			ReleaseReader();
 			SqlCommand cmd = GetConnection().CreateCommand();
 			cmd.CommandType = type;
 			cmd.CommandText = text;
 			if (_Transaction != null)
 				cmd.Transaction = _Transaction;
 			if (prms != null && prms.Length > 0)
+			{
+				foreach (SqlParameter prm in prms)
+					if (prm.Direction != ParameterDirection.Output && IsNullMarker(prm.Value))
+					{
+						SqlDbType dbType = prm.SqlDbType;
+						prm.Value = DBNull.Value;
+						prm.SqlDbType = dbType;
+					}
 				cmd.Parameters.AddRange(prms);
+			}
 			return cmd;
+		}
+
+		// The reader's command is kept until the next command starts, then lets go of the caller's parameters
+		private SqlCommand CreateReaderCommand(CommandType type, string text, SqlParameter[] prms)
+		{
+			SqlCommand cmd = CreateCommand(type, text, prms);
+			_ReaderCommand = cmd;
+			return cmd;
+		}
+
+		// Closes the previous reader, if the caller left it open, and detaches its command's parameters
+		private void ReleaseReader()
+		{
+			if (_Reader != null && !_Reader.IsClosed)
+				_Reader.Close();
+			_Reader = null;
+			if (_ReaderCommand != null)
+			{
+				_ReaderCommand.Parameters.Clear();
+				_ReaderCommand.Dispose();
+				_ReaderCommand = null;
+			}
+		}
+
+		private static bool IsNullMarker(object value)
+		{
+			return (value is int && (int)value == INT_NULL_VALUE) || (value is long && (long)value == INT_NULL_VALUE)
+				|| (value is double && (double)value == INT_NULL_VALUE) || (value is DateTime && (DateTime)value == DATETIME_NULL_VALUE);
 		}
 
 		#endregion

@@ -158,6 +158,11 @@ namespace MicroCore.Tests
 			Assert.Equal("5704|t.png|2026-05-06 00:00:00|12|t|t|f|21|7|9", ProductColumn(id, "concat_ws('|', IDProductBase, Thumbnail, AddedOn, AmountInStore, Sale, New, Tip, IDVATRate, IDEndPriceList, IDBuyingPriceList)"));
 			// the IS object and URL reference holder stay
 			Assert.NotEqual(DBNull.Value, ProductColumn(id, "IDURLReferenceHolder"));
+
+			// unset date and ids go as NULL
+			data.Product = new ProductAttributes { IDProduct = id, IDProductBase = 5704 };
+			Assert.Equal(4, _micro.Catalogue.Products.ProductBasicOps.UpdateProductData(data));
+			Assert.Equal(1L, _db.Scalar("SELECT count(*) FROM Product WHERE IDProduct = " + id + " AND AddedOn IS NULL AND IDSupplier IS NULL AND IDVATRate IS NULL"));
 		}
 
 		[Fact]

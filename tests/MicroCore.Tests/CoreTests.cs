@@ -159,8 +159,9 @@ namespace MicroCore.Tests
 			Assert.Equal("jedna", Column(read, "Name"));
 
 			// the caller's own parameters
-			Assert.Equal(FINISHED, Core.ReadObjectByParams(ref read, "sp_read_ISObjectWithLang",
-				new[] { new SqlParameter("@intIDISObject", id), new SqlParameter("@intIDLanguage", 2) }));
+			SqlParameter[] prms = { new SqlParameter("@intIDISObject", id), new SqlParameter("@intIDLanguage", 2) };
+			Assert.Equal(FINISHED, Core.ReadObjectByParams(ref read, "sp_read_ISObjectWithLang", prms));
+			Assert.Equal(FINISHED, Core.ReadObjectByParams(ref read, "sp_read_ISObjectWithLang", prms));
 			Assert.Equal("one", Column(read, "Name"));
 		}
 

@@ -111,6 +111,12 @@ namespace MicroCore.Tests
 			int langDependantID = 0;
 			Assert.Equal(MicroCoreErrors.ferrOk, _micro.Orders.PaymentMethod.ReadPaymentMethodLangDependantID(id, ref langDependantID));
 			Assert.Equal(8512, langDependantID);
+
+			// a read failing on a NULL column leaves the module usable
+			int nullID = Insert("INSERT INTO PaymentMethod (IDISObject) VALUES (8513) RETURNING IDPaymentMethod");
+			Assert.Equal(MicroCoreErrors.ferrDBException, _micro.Orders.PaymentMethod.ReadPaymentMethodLangDependantID(nullID, ref langDependantID));
+			Assert.Equal(MicroCoreErrors.ferrOk, _micro.Orders.PaymentMethod.ReadPaymentMethodLangDependantID(id, ref langDependantID));
+			Assert.Equal(8512, langDependantID);
 		}
 
 		[Fact]
@@ -230,6 +236,11 @@ namespace MicroCore.Tests
 			int id = (int)_db.Scalar("SELECT ID_decided_product_property " + row);
 			Assert.Equal(MicroCoreErrors.ferrOk, _micro.Orders.OrderProducts.DecidedProductProperty.DeleteDecidedProductPropertyDat(id));
 			Assert.Equal(0L, _db.Scalar("SELECT count(*) " + row));
+
+			// a number property with no date: its date column NULL
+			property = new DecidedProductPropertyAttributes { ChosenFloatValue = 3.5, Charge = 15 };
+			Assert.Equal(MicroCoreErrors.ferrOk, _micro.Orders.OrderProducts.DecidedProductProperty.StoreDecidedProductPropertyDat(property, 8902, 78));
+			Assert.Equal("3.5|15|78", _db.Scalar("SELECT concat_ws('|', chosen_date_value, chosen_float_value, charge, ID_property) FROM DecidedProductProperty WHERE ID_ordered_product_base = 8902"));
 		}
 	}
 }
