@@ -141,12 +141,14 @@ BEGIN
 	RETURN newID;
 END $$ LANGUAGE plpgsql;
 
-CREATE FUNCTION sp_update_Account(IDAccount int, Username text, Password text) RETURNS void AS $$
+CREATE FUNCTION sp_update_Account(IDAccount int, Username text, Password text, bitEncryptData boolean DEFAULT false,
+	strKeyName text DEFAULT NULL) RETURNS void AS $$
 BEGIN
-	IF EXISTS (SELECT 1 FROM Account a WHERE account_username_is(a.Username, $2, false) AND a.IDAccount <> $1) THEN
+	IF EXISTS (SELECT 1 FROM Account a WHERE account_username_is(a.Username, $2, $4) AND a.IDAccount <> $1) THEN
 		RAISE EXCEPTION 'DuplicatedUserName';
 	END IF;
-	UPDATE Account a SET Username = convert_to($2, 'UTF8'), Password = $3 WHERE a.IDAccount = $1;
+	UPDATE Account a SET Username = CASE WHEN $4 THEN encrypt_by_key($5, $2) ELSE convert_to($2, 'UTF8') END, Password = $3
+	WHERE a.IDAccount = $1;
 END $$ LANGUAGE plpgsql;
 
 CREATE FUNCTION sp_read_AccountByUsername(strUsername text, bitEncryptData boolean, strKeyName text DEFAULT NULL) RETURNS SETOF Account_row AS $$

@@ -293,5 +293,33 @@ namespace MicroCore.Tests
 			Assert.Equal("reset-2", code);
 			accounts.CloseKey("AccountsKey");
 		}
+
+		[Fact]
+		public void RenameAProtectedAccount()
+		{
+			_db.Execute("INSERT INTO SymmetricKey (KeyName, Decryptor, Secret) VALUES ('RenameKey', 'RenameCert', pgp_sym_encrypt('rename-secret', 'cert-pw'))");
+			AccountModule accounts = _micro.Users.Accounts.Account;
+			accounts.OpenKey("RenameKey", "RenameCert", "cert-pw");
+			Assert.Equal(RESULT_STATE.FINISHED, Create(new AccountAttributes { Username = "acc-taken", Password = "pw" }, "RenameKey"));
+			AccountAttributes account = new AccountAttributes { Username = "acc-old", Password = "pw" };
+			Assert.Equal(RESULT_STATE.FINISHED, Create(account, "RenameKey"));
+
+			AccountData data = new AccountData(true);
+			data.Attributes = data.Account;
+			data.Account.IDAccount = account.IDAccount;
+			data.Account.Username = "acc-new";
+			data.Account.Password = "pw";
+			List<MappedColumn> columns = Columns("IDAccount", "Username", "Password");
+			Assert.Equal(RESULT_STATE.FINISHED, accounts.UpdateObjectRequest(data, columns, "sp_update_Account", true, true, "RenameKey"));
+			Assert.Equal("acc-new", _db.Scalar("SELECT pgp_sym_decrypt(Username, 'rename-secret') FROM Account WHERE IDAccount = " + account.IDAccount));
+			BaseData read = null;
+			Assert.Equal(RESULT_STATE.FINISHED, accounts.ReadAccountByUsername("acc-new", true, "RenameKey", ref read, "sp_read_AccountByUsername"));
+			Assert.Equal(account.IDAccount, Column(read, "IDAccount"));
+			Assert.Equal(RESULT_STATE.ACCOUNTNOTFOUND, _db.NewModule().Users.Accounts.Account.ReadAccountByUsername("acc-new", true, "RenameKey", ref read, "sp_read_AccountByUsername"));
+
+			data.Account.Username = "acc-taken";
+			Assert.Equal(RESULT_STATE.ACCOUNTALREADYEXIST, accounts.UpdateObjectRequest(data, columns, "sp_update_Account", true, true, "RenameKey"));
+			accounts.CloseKey("RenameKey");
+		}
 	}
 }
