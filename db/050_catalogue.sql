@@ -21,12 +21,6 @@ CREATE FUNCTION sp_create_URLReference(icon text, reference_type smallint, displ
 	INSERT INTO URLReference (Icon, ReferenceType, DisplayText, IDURLReferenceHolder) VALUES ($1, $2, $3, $4) RETURNING IDURLReference;
 $$ LANGUAGE sql;
 
--- the holder goes with the references it holds
-CREATE FUNCTION sp_delete_URLReferenceHolder(ID_URL_reference_holder int) RETURNS void AS $$
-	DELETE FROM URLReference WHERE IDURLReferenceHolder = $1;
-	DELETE FROM URLReferenceHolder WHERE IDURLReferenceHolder = $1;
-$$ LANGUAGE sql;
-
 CREATE TABLE URLReferenceLangAttrs (
 	IDURLReferenceLangAttrs serial PRIMARY KEY,
 	Description text,
@@ -34,6 +28,13 @@ CREATE TABLE URLReferenceLangAttrs (
 	IDLanguage int,
 	IDURLReference int
 );
+
+-- the holder goes with the references it holds and their texts
+CREATE FUNCTION sp_delete_URLReferenceHolder(ID_URL_reference_holder int) RETURNS void AS $$
+	DELETE FROM URLReferenceLangAttrs WHERE IDURLReference IN (SELECT IDURLReference FROM URLReference WHERE IDURLReferenceHolder = $1);
+	DELETE FROM URLReference WHERE IDURLReferenceHolder = $1;
+	DELETE FROM URLReferenceHolder WHERE IDURLReferenceHolder = $1;
+$$ LANGUAGE sql;
 
 CREATE FUNCTION sp_create_URLReferenceLangAttrs(description text, URL_address text, ID_language int, ID_URL_reference int) RETURNS int AS $$
 	INSERT INTO URLReferenceLangAttrs (Description, URLAddress, IDLanguage, IDURLReference) VALUES ($1, $2, $3, $4)
@@ -179,6 +180,10 @@ $$ LANGUAGE sql;
 
 CREATE FUNCTION sp_read_ComponentOfProduct(ID_product_assembly int) RETURNS SETOF int AS $$
 	SELECT IDComponentOfProduct FROM ComponentOfProduct WHERE IDProductAssembly = $1 ORDER BY 1;
+$$ LANGUAGE sql;
+
+CREATE FUNCTION sp_read_ComponentOfProductProductID(ID_component_of_product int) RETURNS int AS $$
+	SELECT IDProduct FROM ComponentOfProduct WHERE IDComponentOfProduct = $1;
 $$ LANGUAGE sql;
 
 -- the assembly goes with its components

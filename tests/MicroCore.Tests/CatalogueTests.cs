@@ -71,10 +71,14 @@ namespace MicroCore.Tests
 		public void DeleteURLReferenceHolderWithItsReferences()
 		{
 			int id = Insert("INSERT INTO URLReferenceHolder DEFAULT VALUES RETURNING IDURLReferenceHolder");
-			_db.Execute("INSERT INTO URLReference (IDURLReferenceHolder) VALUES (" + id + ")");
+			int referenceID = Insert("INSERT INTO URLReference (IDURLReferenceHolder) VALUES (" + id + ") RETURNING IDURLReference");
+			int keptID = Insert("INSERT INTO URLReference (IDURLReferenceHolder) VALUES (" + (id + 1000) + ") RETURNING IDURLReference");
+			_db.Execute("INSERT INTO URLReferenceLangAttrs (IDLanguage, IDURLReference) VALUES (1, " + referenceID + "), (2, " + referenceID + "), (1, " + keptID + ")");
 			Assert.Equal(4, _micro.Catalogue.URLReferenceHolder.DeleteURLReferenceHolderData(id));
 			Assert.Equal(0L, Count("URLReferenceHolder", "IDURLReferenceHolder = " + id));
 			Assert.Equal(0L, Count("URLReference", "IDURLReferenceHolder = " + id));
+			Assert.Equal(0L, Count("URLReferenceLangAttrs", "IDURLReference = " + referenceID));
+			Assert.Equal(1L, Count("URLReferenceLangAttrs", "IDURLReference = " + keptID));
 		}
 
 		[Fact]
@@ -239,6 +243,18 @@ namespace MicroCore.Tests
 			Assert.Equal(4, _micro.Catalogue.Products.Product.ReadProductPriceRequest(new ArrayList(), 2, productID, Session(5721, true), ref type, ref value, ref reason));
 			Assert.Equal(120, value);
 			Assert.Equal((short)1, type);
+
+			// with two chosen components: the sum of the three prices
+			int assemblyID = Insert("INSERT INTO ProductAssembly (IDProduct) VALUES (" + productID + ") RETURNING IDRow");
+			ArrayList chosen = new ArrayList();
+			foreach (int price in new[] { 30, 15 })
+			{
+				int componentProductID = Product("P-COMP-" + price);
+				_db.Execute("INSERT INTO Price (Value, IDCurrency, IDPriceList, IDProduct) VALUES (" + price + ", 2, " + endList + ", " + componentProductID + ")");
+				chosen.Add(Insert("INSERT INTO ComponentOfProduct (IDProductAssembly, IDProduct) VALUES (" + assemblyID + ", " + componentProductID + ") RETURNING IDComponentOfProduct"));
+			}
+			Assert.Equal(4, _micro.Catalogue.Products.Product.ReadProductPriceRequest(chosen, 2, productID, Session(5723, true), ref type, ref value, ref reason));
+			Assert.Equal(165, value);
 
 			value = 0;
 			Assert.Equal(0, _micro.Catalogue.Products.Product.ReadProductPriceRequest(new ArrayList(), 2, productID, Session(5722, false), ref type, ref value, ref reason));

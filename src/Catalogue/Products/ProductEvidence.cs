@@ -183,8 +183,21 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         private int ReadProductPrice(int inpAccountID, ArrayList inpCompOfProductChosenIDList, int inpCurrencyID, int inpPriceListID, int inpProductID, ref double outPriceValue)
         {
             int lResult = 0;
+            int lCompOfProductID = 0;
+            int lComponentProductID = 0;
+            double lComponentPrice = 0;
 
             lResult = _MicroCore.Catalogue.Prices.Price.ReadPrice(inpCurrencyID, inpPriceListID, inpProductID, ref outPriceValue);
+            // each chosen component adds the price of its product in the same currency and price list
+            while (lResult == 4 && inpCompOfProductChosenIDList.Count > 0)
+            {
+                _MicroCore.Bases.List.ListRead(inpCompOfProductChosenIDList, ref lCompOfProductID);
+                lComponentPrice = 0;
+                lResult = _MicroCore.Catalogue.Products.Components.ComponentOfProduct.ReadCompOfProductProductID(lCompOfProductID, ref lComponentProductID);
+                if (lResult == 4)
+                    lResult = _MicroCore.Catalogue.Prices.Price.ReadPrice(inpCurrencyID, inpPriceListID, lComponentProductID, ref lComponentPrice);
+                AddTheReadPriceToTotalPrice(lComponentPrice, ref outPriceValue);
+            } // while
 
             return lResult;
         } // ReadProductPrice
@@ -192,6 +205,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         private int AddTheReadPriceToTotalPrice(double inpPriceValue, ref double outPriceValue)
         {
             int lResult = 0;
+
+            outPriceValue = outPriceValue + inpPriceValue;
 
             return lResult;
         } // AddTheReadPriceToTotalPrice

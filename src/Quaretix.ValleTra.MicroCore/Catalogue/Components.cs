@@ -96,6 +96,26 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products.Components
 				return 1;
 			}
 		}
+
+		/// <summary>
+		/// Reads the id of the product the component stands for.
+		/// </summary>
+		public int ReadCompOfProductProductID(int inpCompOfProductID, ref int outProductID)
+		{
+			SqlParameter[] aParams = new SqlParameter[1];
+			aParams[0] = new SqlParameter("@ID_component_of_product", inpCompOfProductID);
+
+			try
+			{
+				outProductID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_read_ComponentOfProductProductID", aParams));
+				return 4;
+			}
+			catch (Exception e)
+			{
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
+				return 1;
+			}
+		}
 	}
 
 	public class ComponentGroupAttributes : ISObjectBaseAttributes
