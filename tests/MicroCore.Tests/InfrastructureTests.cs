@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
 using Quaretix.ValleTra.BusinessLayer.DynSql;
@@ -135,6 +137,21 @@ namespace MicroCore.Tests
 			full.SaveToStream(new MemoryStream(), new MemoryStream(), out start, out count);
 			Assert.Equal(-1, start);
 			Assert.Equal(-1, count);
+
+			// the serialization members keep each cell; a row they leave empty saves as nulls
+			DataList small = new DataList();
+			small.ColumnMapping.Add("id", 0);
+			small.ColumnMapping.Add("name", 1);
+			small.Add(Row(1, "one"));
+			small.Add(null);
+			SerializationInfo info = new SerializationInfo(typeof(DataList), new FormatterConverter());
+			small.GetObjectData(info, new StreamingContext());
+			DataList copy = new DataList(info, new StreamingContext());
+			Assert.Equal(new object[] { 1, "one" }, ((BaseData)copy[0]).Data.ToArray());
+			stream = new MemoryStream();
+			copy.SaveToStream(stream, new MemoryStream(), out start, out count);
+			stream.Position = 0;
+			Assert.Equal(new object[] { DBNull.Value, DBNull.Value }, ((BaseData)new DataList(stream)[1]).Data.ToArray());
 		}
 
 		static ObjectAttributes Item(int id, string textID)
@@ -191,6 +208,13 @@ namespace MicroCore.Tests
 			Assert.Null(part[0]);
 			Assert.Equal(12, ((ISObjectAttributes)part[2].Attributes).IDISObject);
 			Assert.Equal("d", TextID(part[3]));
+
+			// a cache file whose attributes were replaced by another type is refused
+			MemoryStream altered = new MemoryStream();
+			new BinaryFormatter().Serialize(altered, new ArrayList { "x" });
+			new BinaryWriter(altered).Write(0);
+			altered.Position = 0;
+			Assert.Throws<SerializationException>(() => new ObjectAttributes().LoadFromCache(altered));
 		}
 
 		[Fact]

@@ -1550,7 +1550,7 @@ namespace Quaretix.ValleTra.MicroCore
 						if (!await reader.IsDBNullAsync(1))
 						{
 							String dummy;
-							dummy = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(await reader.GetFieldValueAsync<string>(1));
+							dummy = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
 							if (!dict.ContainsKey(dummy))
 							{
 								dict.Add(dummy, await reader.GetFieldValueAsync<string>(0));
@@ -1686,7 +1686,8 @@ namespace Quaretix.ValleTra.MicroCore
 
 						for (int i = 0; i < pInfos.Length; i++)
 						{
-							iCol = reader.GetOrdinal(pInfos[i]);
+							try { iCol = reader.GetOrdinal(pInfos[i]); }
+							catch (IndexOutOfRangeException) { iCol = -1; } // the column is not in the result
 
 							if (iCol > -1)
 							{

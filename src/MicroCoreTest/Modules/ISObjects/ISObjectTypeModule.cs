@@ -105,7 +105,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		{
 			RESULT_STATE result = RESULT_STATE.INITIALIZED;
 			SqlParameter[] myParams = new SqlParameter[1];
-			myParams[0] = new System.Data.SqlClient.SqlParameter("@strName", System.Data.DbType.AnsiStringFixedLength);
+			myParams[0] = new System.Data.SqlClient.SqlParameter("@strName", System.Data.SqlDbType.Char);
 			myParams[0].Value = inpName;
 			SqlDataReader locReader = null;
 			try

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections.Generic;
 
@@ -99,6 +100,7 @@ namespace Quaretix.ValleTra.MicroCore
         {
 
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new AttributesBinder();
             _thisAttrs = formatter.Deserialize(stream) as BaseAttributes;
 
             int count = reader.ReadInt32();
@@ -119,6 +121,20 @@ namespace Quaretix.ValleTra.MicroCore
                 child.LoadFromStream(reader, stream);
                 children.Add(key, child);
             }
+        }
+    }
+
+    /// <summary>
+    /// Lets the formatter create only attributes classes and value types, so a cache file can hold nothing else
+    /// </summary>
+    class AttributesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !(typeof(BaseAttributes).IsAssignableFrom(type) || type.IsValueType))
+                throw new SerializationException("Type not allowed in a cache file: " + typeName);
+            return type;
         }
     }
 

@@ -70,7 +70,10 @@ namespace Quaretix.ValleTra.MicroCore
         {
             Int32 tmpCount = (Int32)info.GetValue("Count", typeof(Int32));
             bool tmpReadAll = (Boolean)info.GetValue("ReadAll", typeof(Boolean));
+            _ReadAll = tmpReadAll;
             UsedQuery = (String)info.GetValue("UsedQuery", typeof(String));
+            _MaxLevel = info.GetInt32("MaxLevel");
+            DataLoadedFromDBTime = info.GetDateTime("DataLoadedFromDBTime");
             AddRange(new BaseData[tmpCount]);
 
             String tmpKeys = (System.String)info.GetValue("ColumnMapping", typeof(System.String));
@@ -89,6 +92,7 @@ namespace Quaretix.ValleTra.MicroCore
                 BaseData tmpRowData = new BaseData(ColumnMapping.Count);
                 for (Int32 tmpCols = 0; tmpCols < ColumnMapping.Count; tmpCols++)
                 {
+                    tmpRowData.Data.Add(null);
                     try
                     {
                         Object tmpValue = info.GetValue("Value_" + tmpRows.ToString() + "_" + tmpCols.ToString(), typeof(Object));
@@ -108,6 +112,8 @@ namespace Quaretix.ValleTra.MicroCore
             info.AddValue("ReadAll", _ReadAll);
             info.AddValue("Count", this.Count);
             info.AddValue("UsedQuery", this.UsedQuery);
+            info.AddValue("MaxLevel", _MaxLevel);
+            info.AddValue("DataLoadedFromDBTime", DataLoadedFromDBTime);
 
             for (Int32 tmpRows = 0; tmpRows < this.Count; tmpRows++)
             {
@@ -207,7 +213,7 @@ namespace Quaretix.ValleTra.MicroCore
             for (Int32 y = 0; y < data.Data.Count; y++)
             {
                 Object obj = data.Data[y];
-                Type valType = obj.GetType();
+                Type valType = (obj == null) ? null : obj.GetType();
                 TypeCode tc = Type.GetTypeCode(valType);
                 switch (tc)
                 {
