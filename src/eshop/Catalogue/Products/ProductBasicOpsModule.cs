@@ -57,9 +57,9 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			aParams [18] = new SqlParameter ("@sign_3", DbType.Int16);
 			aParams [18].Value = inpProduct.Sign3;
 			aParams [19] = new SqlParameter ("@ID_product_base", DbType.Int32);
-			aParams [19].Value = inpProduct.IDProductBase;
+			aParams [19].Value = inpProductBaseID;
 			aParams [20] = new SqlParameter ("@ID_IS_object", DbType.Int32);
-			aParams [20].Value = inpProduct.IDISObject;
+			aParams [20].Value = inpISObjectID;
 			aParams [21] = new SqlParameter ("@ID_storeroom", DbType.Int32);
 			aParams [21].Value = inpProduct.IDStoreroom;
 			aParams [22] = new SqlParameter ("@ID_supplier", DbType.Int32);
@@ -76,6 +76,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			aParams [27].Value = inpProduct.IDBuyingPriceList;
 			aParams [28] = new SqlParameter ("@ID_currency", DbType.Int32);
 			aParams [28].Value = inpProduct.IDCurrency;
+			aParams [29] = new SqlParameter ("@ID_URL_reference_holder", DbType.Int32);
+			aParams [29].Value = inpURLReferenceHolderID;
 			
 			try 
 			{
@@ -215,8 +217,11 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			if (aAssemblyID != 0)
 				_MicroCore.Catalogue.Products.ProductAssembly.DeleteProductAssembly(aAssemblyID);
 			aErrorCode = DeleteProduct(inpProductID);
-			_MicroCore.Catalogue.URLReferenceHolder.DeleteURLReferenceHolderData(aURLReferenceHolderID);
-			_MicroCore.Catalogue.Products.ProductBase.DeleteProductBaseData(aProductBaseID);
+			if (aErrorCode == 4)
+			{
+				_MicroCore.Catalogue.URLReferenceHolder.DeleteURLReferenceHolderData(aURLReferenceHolderID);
+				_MicroCore.Catalogue.Products.ProductBase.DeleteProductBaseData(aProductBaseID);
+			}
 
 			return aErrorCode;
 		}
