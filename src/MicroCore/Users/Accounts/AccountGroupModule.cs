@@ -157,15 +157,15 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			sqlParameters[0] = new SqlParameter("@type", DbType.Int16);
 			sqlParameters[0].Value = inpAccountGroup.Type;
 			sqlParameters[1] = new SqlParameter("@ID_rights_holder", DbType.Int32);
-			sqlParameters[1].Value = inpAccountGroup.IDRightsHolder;
+			sqlParameters[1].Value = inpRightsHolderID;
 			sqlParameters[2] = new SqlParameter("@ID_price_list", DbType.Int32);
 			sqlParameters[2].Value = inpAccountGroup.IDPriceList;
 			sqlParameters[3] = new SqlParameter("@ID_IS_object", DbType.Int32);
-			sqlParameters[3].Value = inpAccountGroup.IDISObject;
+			sqlParameters[3].Value = inpISObjectID;
 
 			try
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_AccountGroup", sqlParameters);
+				outAccountGroupID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_AccountGroup", sqlParameters));
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
 			catch(Exception err)

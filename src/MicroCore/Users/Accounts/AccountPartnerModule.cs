@@ -167,7 +167,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 
 			if(rightsGrantedResult == (short)Quaretix.ValleTra.MicroCore.EnumCheckResult.OK)
 			{
-				this.AddAccountingPeriodToPartner(inpAccountID, inpAccountingPeriod, ref outAccountingPeriodID);
+				microCoreResult = this.AddAccountingPeriodToPartner(inpAccountID, inpAccountingPeriod, ref outAccountingPeriodID);
 			}
 
 			AddAccntingPeriodToPartnerLogEntry(outAcceptInfo, inpAccountID, outRefusalReason, ref logEntry);
@@ -209,8 +209,11 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			int accountPartnerID = 0;
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
-			this.ReadAccountAccountPartnerID(inpAccountID, ref accountPartnerID);
-			this.StoreAccountingPeriod(accountPartnerID, inpAccountingPeriod, ref outAccountingPeriodID);
+			microCoreResult = this.ReadAccountAccountPartnerID(inpAccountID, ref accountPartnerID);
+			if(microCoreResult == (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED && accountPartnerID == 0)
+				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.DBITEMNOTEXISTS;
+			if(microCoreResult == (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED)
+				microCoreResult = this.StoreAccountingPeriod(accountPartnerID, inpAccountingPeriod, ref outAccountingPeriodID);
 
 			return microCoreResult;
 		}
@@ -226,7 +229,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		private int StoreAccountingPeriod(int inpAccountPartnerID, AccountingPeriod inpAccountingPeriod, ref int outAccountingPeriodID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
-			SqlParameter[] sqlParameters = new SqlParameter[4];
+			SqlParameter[] sqlParameters = new SqlParameter[5];
 			sqlParameters[0] = new SqlParameter("@start", DbType.DateTime);
 			sqlParameters[0].Value = inpAccountingPeriod.Start;
 			sqlParameters[1] = new SqlParameter("@end", DbType.DateTime);
@@ -235,10 +238,12 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			sqlParameters[2].Value = inpAccountingPeriod.Commission;
 			sqlParameters[3] = new SqlParameter("@currency_code", DbType.AnsiStringFixedLength);
 			sqlParameters[3].Value = inpAccountingPeriod.CurrencyCode;
+			sqlParameters[4] = new SqlParameter("@ID_account_partner", DbType.Int32);
+			sqlParameters[4].Value = inpAccountPartnerID;
 
 			try
 			{
-				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_AccountingPeriod", sqlParameters);
+				outAccountingPeriodID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_AccountingPeriod", sqlParameters));
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.FINISHED;
 			}
 			catch(Exception err)
