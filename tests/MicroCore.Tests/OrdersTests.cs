@@ -210,6 +210,8 @@ namespace MicroCore.Tests
 			int textsID = 0;
 			Assert.Equal(MicroCoreErrors.ferrOk, _micro.Orders.OrderProducts.ComponentOfOrderedProduct.AddLangAttrsToCmpOfOrderedProductReq(id, 2, texts, ref textsID));
 			Assert.Equal("Component 91|2", _db.Scalar("SELECT concat_ws('|', Name, IDLanguage) FROM ProductBaseLangAttrs WHERE IDProductBase = 9101 AND IDRow = " + textsID));
+			// a component that is not there gets no texts
+			Assert.Equal(MicroCoreErrors.ferrDBRecord, _micro.Orders.OrderProducts.ComponentOfOrderedProduct.AddLangAttrsToCmpOfOrderedProductReq(id + 1000, 2, texts, ref textsID));
 		}
 
 		[Fact]

@@ -41,7 +41,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 
          if (userHasRights == RightsResult.UserHasRights)
          {
-            _MicroCore.Orders.PaymentMethod.ReadPaymentMethodData(
+            ret_val = _MicroCore.Orders.PaymentMethod.ReadPaymentMethodData(
                      inpExternalID,
                      inpNestID,
                      inpPaymentMethodID,

@@ -64,10 +64,11 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
                "sp_read_ComponentOfOrderedProduct",
                dbParams);
             if (reader.Read())
+            {
                outProductBaseID = (int)reader["ID_product_base"];
+               ret_val = MicroCoreErrors.ferrOk;
+            }
             reader.Close();
-
-            ret_val = MicroCoreErrors.ferrOk;
          }
          catch (Exception ex)
          {
@@ -105,15 +106,17 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
             ref orderedProductBaseData,
             ref productBaseData);
 
-         _MicroCore.Catalogue.Products.ProductBase.StoreProductBaseData(
+         ret_val = _MicroCore.Catalogue.Products.ProductBase.StoreProductBaseData(
             productBaseData,
             ref productBaseID);
 
-         _MicroCore.Orders.OrderProducts.OrderedProductBase.StoreOrderedProductBaseData(
+         if (ret_val == MicroCoreErrors.ferrOk)
+            ret_val = _MicroCore.Orders.OrderProducts.OrderedProductBase.StoreOrderedProductBaseData(
             orderedProductBaseData,
             ref orderedProductBaseID);
 
-         ret_val = StoreComponentOfOrderedProduct(
+         if (ret_val == MicroCoreErrors.ferrOk)
+            ret_val = StoreComponentOfOrderedProduct(
             componentOfOrderedProduct,
             orderedProductBaseID,
             inpOrderedProductID,
@@ -178,10 +181,11 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          int ret_val = MicroCoreErrors.ferrDBRecord;
          int productBaseID = 0;
 
-         ReadCmpOfOrderedProdProductBaseID(inpCompOfOrderedProductID,
+         ret_val = ReadCmpOfOrderedProdProductBaseID(inpCompOfOrderedProductID,
             ref productBaseID);
 
-         ret_val = _MicroCore.Catalogue.Products.ProductBase.AddLangAttrsToProductBase(
+         if (ret_val == MicroCoreErrors.ferrOk)
+            ret_val = _MicroCore.Catalogue.Products.ProductBase.AddLangAttrsToProductBase(
             inpLanguageID,
             productBaseID,
             inpProductBaseLangAttrs,

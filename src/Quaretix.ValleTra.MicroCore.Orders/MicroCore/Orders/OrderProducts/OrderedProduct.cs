@@ -76,10 +76,11 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
                ("sp_read_OrderedProduct",
                dbParams);
             if (reader.Read())
+            {
                outProductBaseID = (int)reader["ID_product_base"];
+               ret_val = MicroCoreErrors.ferrOk;
+            }
             reader.Close();
-
-            ret_val = MicroCoreErrors.ferrOk;
          }
          catch (Exception ex)
          {
@@ -116,15 +117,17 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
             ref orderedProductBaseData,
             ref productBaseData);
 
-         _MicroCore.Catalogue.Products.ProductBase.StoreProductBaseData(
+         ret_val = _MicroCore.Catalogue.Products.ProductBase.StoreProductBaseData(
             productBaseData,
             ref productBaseID);
 
-         _MicroCore.Orders.OrderProducts.OrderedProductBase.StoreOrderedProductBaseData(
+         if (ret_val == MicroCoreErrors.ferrOk)
+            ret_val = _MicroCore.Orders.OrderProducts.OrderedProductBase.StoreOrderedProductBaseData(
             orderedProductBaseData,
             ref orderedProductBaseID);
 
-         StoreOrderedProduct(inpOrderID,
+         if (ret_val == MicroCoreErrors.ferrOk)
+            ret_val = StoreOrderedProduct(inpOrderID,
             orderedProduct,
             orderedProductBaseID,
             productBaseID,
@@ -149,15 +152,19 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts
          dbParams[0].Value = inpOrderedProduct.Cancelled;
          dbParams[1] = new SqlParameter("@was_in_original_order", DbType.Int16);
          dbParams[1].Value = inpOrderedProduct.WasInOriginalOrder;
+         dbParams[2] = new SqlParameter("@ID_ordered_product_base", DbType.Int32);
+         dbParams[2].Value = inpOrderedProductBaseID;
+         dbParams[3] = new SqlParameter("@ID_product_base", DbType.Int32);
+         dbParams[3].Value = inpProductBaseID;
          dbParams[4] = new SqlParameter("@ID_order", DbType.Int32);
-         dbParams[4].Value = inpOrderedProduct.IDOrder;
+         dbParams[4].Value = inpOrderID;
          dbParams[5] = new SqlParameter("@ID_product", DbType.Int32);
-         dbParams[5].Value = inpOrderedProduct.IDProduct;
+         dbParams[5].Value = inpProductID;
 
          try
          {
-            _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_OrderedProduct",
-               dbParams);
+            outOrderedProductID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_OrderedProduct",
+               dbParams));
 
             ret_val = MicroCoreErrors.ferrOk;
          }

@@ -84,7 +84,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
         {
             int rtRes = (int)ReturnStates.INITIALIZED;
 
-            GetDeliveryMethodLangDependantID(inpDeliveryMethodID, ref outLangDependantID);
+            rtRes = GetDeliveryMethodLangDependantID(inpDeliveryMethodID, ref outLangDependantID);
 
             return rtRes;
         }

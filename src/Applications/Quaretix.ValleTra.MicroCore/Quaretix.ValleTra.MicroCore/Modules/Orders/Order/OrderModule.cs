@@ -171,10 +171,14 @@ namespace Quaretix.ValleTra.MicroCore.Orders
                 SqlDataReader SqlDR = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Order", SqlParams);
 
                 if (SqlDR.Read())
+                {
                     outISObjectID = SqlDR.GetInt32(28);
+                    rtRes = (int)ReturnStates.FINISHED;
+                }
+                else
+                    rtRes = (int)ReturnStates.DBITEMNOTEXISTS;
 
                 SqlDR.Close();
-                rtRes = (int)ReturnStates.FINISHED;
             }
             catch (Exception err)
             {
