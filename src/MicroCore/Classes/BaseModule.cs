@@ -1686,8 +1686,14 @@ namespace Quaretix.ValleTra.MicroCore
 
 						for (int i = 0; i < pInfos.Length; i++)
 						{
-							try { iCol = reader.GetOrdinal(pInfos[i]); }
-							catch (IndexOutOfRangeException) { iCol = -1; } // the column is not in the result
+							try
+							{
+								iCol = reader.GetOrdinal(pInfos[i]);
+							}
+							catch (IndexOutOfRangeException)
+							{
+								iCol = -1; // the column is not in the result
+							}
 
 							if (iCol > -1)
 							{
