@@ -129,25 +129,25 @@ namespace Quaretix.ValleTra.MicroCore
 
 			public void Open (string keyName)
 			{
-				KeyCounter prSt = GetCounter(keyName);
+				KeyCounter counter = GetCounter(keyName);
 
-				prSt.Open();
+				counter.Open();
 			}
 
 			public bool IsOpened (string keyName)
 			{
-				KeyCounter prSt = GetCounter(keyName);
+				KeyCounter counter = GetCounter(keyName);
 
-				return (prSt.Count > 0);
+				return (counter.Count > 0);
 			}
 
 			public void Close (string keyName)
 			{
 				if (ContainsKey(keyName.ToUpper()))
 				{
-					KeyCounter prSt = GetCounter(keyName);
+					KeyCounter counter = GetCounter(keyName);
 
-					prSt.Close();
+					counter.Close();
 				}
 			}
 		}
@@ -266,11 +266,11 @@ namespace Quaretix.ValleTra.MicroCore
 		/// <summary>
 		/// vrati BaseData prvniho radku
 		/// </summary>
-		/// <param name="outAccountData"></param>
+		/// <param name="outData"></param>
 		/// <param name="ProcedureName"></param>
 		/// <param name="myParams"></param>
 		/// <returns></returns>
-		public RESULT_STATE ReadObjectByParams(ref BaseData outAccountData, string ProcedureName, SqlParameter[] myParams)
+		public RESULT_STATE ReadObjectByParams(ref BaseData outData, string ProcedureName, SqlParameter[] myParams)
 		{
 			RESULT_STATE myResult = RESULT_STATE.INITIALIZED;
 
@@ -281,9 +281,9 @@ namespace Quaretix.ValleTra.MicroCore
 				reader = _MicroCore.DBEngineMod.ExecuteReader(ProcedureName, myParams);
 				if (reader.Read())
 				{
-					myResult = AssignObjectSQLData(ref outAccountData, reader);
+					myResult = AssignObjectSQLData(ref outData, reader);
 					if (myResult == RESULT_STATE.FINISHED)
-						CreateColumnMapping(reader, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+						CreateColumnMapping(reader, ref outData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{
@@ -802,10 +802,10 @@ namespace Quaretix.ValleTra.MicroCore
 			try
 			{
 				// pocet sloupcu v tabulce
-				int objectAttriuteCount = inpReader.FieldCount;
-				outData = new BaseData(objectAttriuteCount);
+				int objectAttributeCount = inpReader.FieldCount;
+				outData = new BaseData(objectAttributeCount);
 
-				for (int i = 0; i < objectAttriuteCount; i++)
+				for (int i = 0; i < objectAttributeCount; i++)
 				{
 					outData.Data.Add(inpReader.GetValue(i));
 				}
@@ -875,7 +875,7 @@ namespace Quaretix.ValleTra.MicroCore
 			{
 				try
 				{
-					object o = await (Task<object>)_MicroCore.DBEngineMod.ExecuteScalarAsync(StoreProcedure, CommandType.StoredProcedure, StoreProcedure, Parameters);
+					object o = await _MicroCore.DBEngineMod.ExecuteScalarAsync(StoreProcedure, CommandType.StoredProcedure, StoreProcedure, Parameters);
 					if (inpObjectData.Attributes.IsLongPrimaryKey)
 						inpObjectData.Attributes.SetPrimaryKey(Convert.ToInt64(o));
 					else
@@ -1016,7 +1016,7 @@ namespace Quaretix.ValleTra.MicroCore
 				type = DbType.Int32;
 				return DBNull.Value;
 			}
-			else if (Value is double && (double)Value == -2147483648)
+			else if (Value is double && (double)Value == Int32.MinValue)
 			{
 				type = DbType.Double;
 				return DBNull.Value;
@@ -1036,7 +1036,7 @@ namespace Quaretix.ValleTra.MicroCore
 				type = DbType.DateTime;
 				return DBNull.Value;
 			}
-			else if (Value is long && (long)Value == -2147483648)
+			else if (Value is long && (long)Value == Int32.MinValue)
 			{
 				type = DbType.Int64;
 				return DBNull.Value;
@@ -1338,9 +1338,9 @@ namespace Quaretix.ValleTra.MicroCore
 
 					try
 					{
-						object dummy = null;
+						object countValue = null;
 						if (!Procedure.SelectedFieldsForCount)
-							dummy = _MicroCore.DBEngineMod.ExecuteScalar(Procedure.QueryConfig.Name,
+							countValue = _MicroCore.DBEngineMod.ExecuteScalar(Procedure.QueryConfig.Name,
 								cType, query, myParams);
 						else
 						{
@@ -1348,7 +1348,7 @@ namespace Quaretix.ValleTra.MicroCore
 							{
 								if (sReader.Read())
 								{
-									dummy = sReader.GetValue(0);
+									countValue = sReader.GetValue(0);
 									selectedFieldValues = new object[sReader.FieldCount - 1]; //prvni hodnota je count
 									for (int i = 1; i < sReader.FieldCount; i++)
 									{
@@ -1361,8 +1361,8 @@ namespace Quaretix.ValleTra.MicroCore
 						}
 
 						// Vyber a uklada se pocet zaznamu do Count 
-						if (dummy != null)
-							Count = Convert.ToInt32(dummy);
+						if (countValue != null)
+							Count = Convert.ToInt32(countValue);
 
 						if (MaxCount > 0 && Count > MaxCount)
 							Count = MaxCount;
@@ -1427,14 +1427,13 @@ namespace Quaretix.ValleTra.MicroCore
 
 					try
 					{
-						object dummy = null;
 						// the count is the first column, also when selected fields follow it
-						dummy = await (Task<object>)_MicroCore.DBEngineMod.ExecuteScalarAsync(Procedure.QueryConfig.Name,
+						object countValue = await _MicroCore.DBEngineMod.ExecuteScalarAsync(Procedure.QueryConfig.Name,
 							cType, query, myParams);
 
 						// Vyber a uklada se pocet zaznamu do Count 
-						if (dummy != null)
-							Count = Convert.ToInt32(dummy);
+						if (countValue != null)
+							Count = Convert.ToInt32(countValue);
 
 						if (MaxCount > 0 && Count > MaxCount)
 							Count = MaxCount;
@@ -1503,11 +1502,10 @@ namespace Quaretix.ValleTra.MicroCore
 					{
 						if (!reader.IsDBNull(1))
 						{
-							String dummy;
-							dummy = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
-							if (!dict.ContainsKey(dummy))
+							String propValue = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
+							if (!dict.ContainsKey(propValue))
 							{
-								dict.Add(dummy, reader.GetString(0));
+								dict.Add(propValue, reader.GetString(0));
 							}
 						}
 					}
@@ -1549,11 +1547,10 @@ namespace Quaretix.ValleTra.MicroCore
 					{
 						if (!await reader.IsDBNullAsync(1))
 						{
-							String dummy;
-							dummy = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
-							if (!dict.ContainsKey(dummy))
+							String propValue = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
+							if (!dict.ContainsKey(propValue))
 							{
-								dict.Add(dummy, await reader.GetFieldValueAsync<string>(0));
+								dict.Add(propValue, await reader.GetFieldValueAsync<string>(0));
 							}
 						}
 					}
@@ -1594,11 +1591,10 @@ namespace Quaretix.ValleTra.MicroCore
 					{
 						if (!reader.IsDBNull(1))
 						{
-							String dummy;
-							dummy = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
-							if (!dict.ContainsKey(dummy))
+							String propValue = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
+							if (!dict.ContainsKey(propValue))
 							{
-								dict.Add(dummy, reader.GetString(0));
+								dict.Add(propValue, reader.GetString(0));
 							}
 						}
 					}
@@ -1639,11 +1635,10 @@ namespace Quaretix.ValleTra.MicroCore
 					{
 						if (!await reader.IsDBNullAsync(1))
 						{
-							String dummy;
-							dummy = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
-							if (!dict.ContainsKey(dummy))
+							String propValue = Quaretix.ValleTra.Misc.Xml.XmlFormatter.Format(reader.GetValue(1));
+							if (!dict.ContainsKey(propValue))
 							{
-								dict.Add(dummy, reader.GetString(0));
+								dict.Add(propValue, reader.GetString(0));
 							}
 						}
 					}
@@ -1783,12 +1778,12 @@ namespace Quaretix.ValleTra.MicroCore
                         Procedure.QueryConfig.Name.ToLower(), Procedure.SelectedFields.GetHashKey());
 				List.ColumnMapping = clNameId;
 
-				int _tIDLanguage;
+				int idLanguage;
 				if (Procedure.QueryConfig.IsLanguageDepend)
-					_tIDLanguage = Procedure.CurrentLanguageID;
+					idLanguage = Procedure.CurrentLanguageID;
 				else
-					_tIDLanguage = -1;
-				List.IDLanguage = _tIDLanguage;
+					idLanguage = -1;
+				List.IDLanguage = idLanguage;
 
 				while (locReader.Read())
 				{
@@ -1804,7 +1799,7 @@ namespace Quaretix.ValleTra.MicroCore
 
 					if (tempData != null)
 					{
-						tempData.IDLanguage = _tIDLanguage;
+						tempData.IDLanguage = idLanguage;
 
 						if (List.Count > lIndex)
 							List[lIndex] = tempData;
@@ -1876,12 +1871,12 @@ namespace Quaretix.ValleTra.MicroCore
 						Procedure.QueryConfig.Name.ToLower(), Procedure.SelectedFields.GetHashKey());
 				List.ColumnMapping = clNameId;
 
-				int _tIDLanguage;
+				int idLanguage;
 				if (Procedure.QueryConfig.IsLanguageDepend)
-					_tIDLanguage = Procedure.CurrentLanguageID;
+					idLanguage = Procedure.CurrentLanguageID;
 				else
-					_tIDLanguage = -1;
-				List.IDLanguage = _tIDLanguage;
+					idLanguage = -1;
+				List.IDLanguage = idLanguage;
 
 				while (locReader.Read())
 				{
@@ -1897,7 +1892,7 @@ namespace Quaretix.ValleTra.MicroCore
 
 					if (tempData != null)
 					{
-						tempData.IDLanguage = _tIDLanguage;
+						tempData.IDLanguage = idLanguage;
 
 						if (List.Count > lIndex)
 							List[lIndex] = tempData;

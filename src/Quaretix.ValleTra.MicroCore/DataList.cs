@@ -82,9 +82,9 @@ namespace Quaretix.ValleTra.MicroCore
             char[] tmpSep = new char[] { ';' };
             String[] keysSplitted = tmpKeys.Split(tmpSep, StringSplitOptions.RemoveEmptyEntries);
             String[] valuesSplitted = tmpValues.Split(tmpSep, StringSplitOptions.RemoveEmptyEntries);
-            for (int tmpInt0 = 0; tmpInt0 < keysSplitted.Length; tmpInt0++)
+            for (int i = 0; i < keysSplitted.Length; i++)
             {
-                ColumnMapping.Add(keysSplitted[tmpInt0], Convert.ToInt32(valuesSplitted[tmpInt0]));
+                ColumnMapping.Add(keysSplitted[i], Convert.ToInt32(valuesSplitted[i]));
             }
 
             for (Int32 tmpRows = 0; tmpRows < this.Count; tmpRows++)
@@ -162,8 +162,8 @@ namespace Quaretix.ValleTra.MicroCore
             wr.Write(DataLoadedFromDBTime.Ticks);
 
             wr.Write(this.Count);
-            bool noMapping = (ColumnMapping.Count > 0); //pokud se nepregenerovavala schema, pak neukladam tyto informace zadnou
-            wr.Write(noMapping);
+            bool hasMapping = (ColumnMapping.Count > 0); //pokud se nepregenerovavala schema, pak neukladam tyto informace zadnou
+            wr.Write(hasMapping);
             Dictionary<string, int> mapComplete = GetColumnMappingConstraintFree(ColumnMapping);
             wr.Write(mapComplete.Count);
 
@@ -333,7 +333,7 @@ namespace Quaretix.ValleTra.MicroCore
             if (stream == null)
                 throw new Exception("Stream instance is null!");
 
-            bool noMapping;
+            bool hasMapping;
             BinaryReader rd = new BinaryReader(stream);
             _ReadAll = rd.ReadBoolean();
             _MaxLevel = rd.ReadInt32();
@@ -343,8 +343,8 @@ namespace Quaretix.ValleTra.MicroCore
             Int32 tmpCount = rd.ReadInt32();
             AddRange(new BaseData[tmpCount]);
 
-            noMapping = rd.ReadBoolean();
-            if (noMapping)
+            hasMapping = rd.ReadBoolean();
+            if (hasMapping)
             {
                 Int32 tmpColMapCapacity = rd.ReadInt32();
                 for (Int32 t = 0; t < tmpColMapCapacity; t++)
@@ -454,10 +454,10 @@ namespace Quaretix.ValleTra.MicroCore
                         }
                 }
             }
-            DateTime tmpDataTime = new DateTime(rd.ReadInt64());
+            DateTime rowLoadTime = new DateTime(rd.ReadInt64());
 
-            if (tmpDataTime > DateTime.MinValue && tmpDataTime < DataLoadedFromDBTime)
-                DataLoadedFromDBTime = tmpDataTime;
+            if (rowLoadTime > DateTime.MinValue && rowLoadTime < DataLoadedFromDBTime)
+                DataLoadedFromDBTime = rowLoadTime;
             return retData;
         }
 
@@ -483,7 +483,7 @@ namespace Quaretix.ValleTra.MicroCore
                 throw new Exception("Stream instance is null!");
 
             
-            bool noMapping;
+            bool hasMapping;
             BinaryReader rd = new BinaryReader(stream);
             _ReadAll = rd.ReadBoolean();
             _MaxLevel = rd.ReadInt32();
@@ -493,8 +493,8 @@ namespace Quaretix.ValleTra.MicroCore
             Int32 tmpCount = rd.ReadInt32();
             AddRange(new BaseData[tmpCount]);
 
-            noMapping = rd.ReadBoolean();
-            if (noMapping)
+            hasMapping = rd.ReadBoolean();
+            if (hasMapping)
             {
                 Int32 tmpColMapCapacity = rd.ReadInt32();
                 for (Int32 t = 0; t < tmpColMapCapacity; t++)

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Data;
 using Quaretix.ValleTra.Misc.Cache;
-using IE = Quaretix.ValleTra.Misc.Cache.ItemExpiration;
 
 namespace Quaretix.ValleTra.MicroCore
 {
@@ -21,9 +20,9 @@ namespace Quaretix.ValleTra.MicroCore
 		/// <summary>
 		/// Vraci hodnotu jedne polozky nastaveni
 		/// </summary>
-		/// <param name="outAccountData">Vystupni data pokud je Finished</param>
+		/// <param name="outSettingData">Vystupni data pokud je Finished</param>
 		/// <param name="ProcedureName">Jmeno procedere v db</param>
-		public RESULT_STATE ReadSettingByKey(String inpSection, String inpSubSection, String inpKey, ref BaseData outAccountData, String ProcedureName)
+		public RESULT_STATE ReadSettingByKey(String inpSection, String inpSubSection, String inpKey, ref BaseData outSettingData, String ProcedureName)
 		{
 			RESULT_STATE m_Result = RESULT_STATE.INITIALIZED;
 
@@ -45,9 +44,9 @@ namespace Quaretix.ValleTra.MicroCore
 
 				if (m_SqlDataReader.Read())
 				{
-					m_Result = AssignObjectSQLData(ref outAccountData, m_SqlDataReader);
+					m_Result = AssignObjectSQLData(ref outSettingData, m_SqlDataReader);
 					if (m_Result == RESULT_STATE.FINISHED)
-						CreateColumnMapping(m_SqlDataReader, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+						CreateColumnMapping(m_SqlDataReader, ref outSettingData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{
@@ -70,9 +69,9 @@ namespace Quaretix.ValleTra.MicroCore
 		/// <summary>
 		/// Vraci hodnotu jedne sekce nastaveni
 		/// </summary>
-		/// <param name="outAccountData">Vystupni data pokud je Finished</param>
+		/// <param name="outSettingData">Vystupni data pokud je Finished</param>
 		/// <param name="ProcedureName">Jmeno procedere v db</param>
-        public RESULT_STATE ReadSectionByName(String inpSection, ref BaseData outAccountData, String ProcedureName)
+        public RESULT_STATE ReadSectionByName(String inpSection, ref BaseData outSettingData, String ProcedureName)
 		{
 			RESULT_STATE m_Result = RESULT_STATE.INITIALIZED;
 
@@ -90,9 +89,9 @@ namespace Quaretix.ValleTra.MicroCore
 
 				if (m_SqlDataReader.Read())
 				{
-					m_Result = AssignObjectSQLData(ref outAccountData, m_SqlDataReader);
+					m_Result = AssignObjectSQLData(ref outSettingData, m_SqlDataReader);
 					if (m_Result == RESULT_STATE.FINISHED)
-						CreateColumnMapping(m_SqlDataReader, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+						CreateColumnMapping(m_SqlDataReader, ref outSettingData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{
@@ -115,9 +114,9 @@ namespace Quaretix.ValleTra.MicroCore
         /// <summary>
 		/// Vraci hodnotu jedne sub sekce nastaveni
 		/// </summary>
-		/// <param name="outAccountData">Vystupni data pokud je Finished</param>
+		/// <param name="outSettingData">Vystupni data pokud je Finished</param>
 		/// <param name="ProcedureName">Jmeno procedere v db</param>
-        public RESULT_STATE ReadSubSectionByName(String inpSection, String inpSubSection, ref BaseData outAccountData, String ProcedureName)
+        public RESULT_STATE ReadSubSectionByName(String inpSection, String inpSubSection, ref BaseData outSettingData, String ProcedureName)
 		{
 			RESULT_STATE m_Result = RESULT_STATE.INITIALIZED;
 
@@ -137,9 +136,9 @@ namespace Quaretix.ValleTra.MicroCore
 
 				if (m_SqlDataReader.Read())
 				{
-					m_Result = AssignObjectSQLData(ref outAccountData, m_SqlDataReader);
+					m_Result = AssignObjectSQLData(ref outSettingData, m_SqlDataReader);
 					if (m_Result == RESULT_STATE.FINISHED)
-						CreateColumnMapping(m_SqlDataReader, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+						CreateColumnMapping(m_SqlDataReader, ref outSettingData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{

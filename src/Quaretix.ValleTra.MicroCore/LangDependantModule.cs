@@ -17,7 +17,7 @@ namespace Quaretix.ValleTra.MicroCore
         /// Gets langattrs attributes from database
         /// </summary>
         /// <param name="inpIDLanguage">ID of requested language</param>
-        /// <param name="inpIDLanguageDependant">ID of requested langaugge dependant object</param>
+        /// <param name="inpIDLanguageDependant">ID of requested language dependant object</param>
         /// <param name="outData">(OUT) Resulting attributes</param>
         /// <returns>RESULT_STATE</returns>
         public RESULT_STATE ReadLangAttributes(int inpIDLanguage, int inpIDLanguageDependant, ref BaseData outData, string ProcedureName)
@@ -82,7 +82,7 @@ namespace Quaretix.ValleTra.MicroCore
 			{
 				outLangDependantID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_LanguageDependant", parameters));
 
-				result = 4;
+				result = (int)RESULT_STATE.FINISHED;
 			}
 			catch(Exception e)
 			{
@@ -95,7 +95,7 @@ namespace Quaretix.ValleTra.MicroCore
 				logEntry.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.REQUEST_AND_SYSTEM;
 				_MicroCore.LogObjectMod.WriteMessage(logEntry);
    
-				result = 1;
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return result;
@@ -152,7 +152,7 @@ namespace Quaretix.ValleTra.MicroCore
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_LanguageDependant", parameters);
 
-				result = 4;
+				result = (int)RESULT_STATE.FINISHED;
 			}
 			catch(Exception e)
 			{
@@ -165,7 +165,7 @@ namespace Quaretix.ValleTra.MicroCore
 				logEntry.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.REQUEST_AND_SYSTEM;
 				_MicroCore.LogObjectMod.WriteMessage(logEntry);
    
-				result = 1;
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return result;
@@ -208,7 +208,7 @@ namespace Quaretix.ValleTra.MicroCore
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_create_LanguageAttrs", parameters);
 
-				result = 4;
+				result = (int)RESULT_STATE.FINISHED;
 			}
 			catch(Exception e)
 			{
@@ -221,7 +221,7 @@ namespace Quaretix.ValleTra.MicroCore
 				logEntry.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.REQUEST_AND_SYSTEM;
 				_MicroCore.LogObjectMod.WriteMessage(logEntry);
    
-				result = 1;
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return result;

@@ -211,9 +211,9 @@ namespace Quaretix.ValleTra.MicroCore
                 if (indexWriter != null)
                     indexWriter.Write((int) stream.Position);
 
-                bool isNull = (this[i] != null);
-                writer.Write(isNull);
-                if (isNull)
+                bool notNull = (this[i] != null);
+                writer.Write(notNull);
+                if (notNull)
                 {
                     if (!savingItems)
                     {
@@ -250,9 +250,9 @@ namespace Quaretix.ValleTra.MicroCore
             writer.Write(ReadAll);
             for (int i = 0; i < Count; i++)
             {
-                bool isNull = (this[i] != null);
-                writer.Write(isNull);
-                if (isNull)
+                bool notNull = (this[i] != null);
+                writer.Write(notNull);
+                if (notNull)
                 {
                     ObjectAttributes t = this[i];
                     t.SaveToCache(stream);

@@ -79,7 +79,7 @@ namespace Quaretix.ValleTra.MicroCore
 		/// <summary>
 		/// Základní konstruktor
 		/// </summary>
-		/// <param name="inMicroCoreModule">Instance MicroCoreModul A.2.3.2</param>
+		/// <param name="inMicroCoreModule">Instance MicroCoreModule</param>
 		public OrdersModule(MicroCoreModule inMicroCoreModule)
 			: base(inMicroCoreModule)
 		{

@@ -49,7 +49,7 @@ namespace Quaretix.ValleTra.MicroCore
 		/// <summary>
 		/// Základní konstruktor
 		/// </summary>
-		/// <param name="inMicroCoreModule">Instance MicroCoreModul A.2.3.2</param>
+		/// <param name="inMicroCoreModule">Instance MicroCoreModule</param>
 		public UsersModule(MicroCoreModule inMicroCoreModule)
 			: base(inMicroCoreModule)
 		{

@@ -24,7 +24,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
             RESULT_STATE result = base.ProcessStoreObjectError(e);
             if (e is SqlException)
             {
-                if (((SqlException)e).Message.ToUpper() != BaseConst.STOREPROC_DUPLICATEDSTREXTERNALID.ToUpper()) return RESULT_STATE.SQL_QUERY_ERROR;
+                if (e.Message.ToUpper() != BaseConst.STOREPROC_DUPLICATEDSTREXTERNALID.ToUpper()) return RESULT_STATE.SQL_QUERY_ERROR;
                 else return RESULT_STATE.DUPLICATEDEXTERNALID;
             }
             return result;
@@ -40,7 +40,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			myParams[1].Value = inpVersionID;
 			try
 			{
-				object oResult = _MicroCore.DBEngineMod.ExecuteProcedureNonQuery(STOREPROC_CHECKISOBJECTVERSION, myParams);
+				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery(STOREPROC_CHECKISOBJECTVERSION, myParams);
 				result = RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
@@ -48,7 +48,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 				_MicroCore.WriteError(e, 1);
                 if (e is SqlException) 
                 { 
-                    if (((SqlException)e).Message.ToUpper() != SQLERROR_OLDVERSION_MESSAGE) result = RESULT_STATE.SQL_QUERY_ERROR;
+                    if (e.Message.ToUpper() != SQLERROR_OLDVERSION_MESSAGE) result = RESULT_STATE.SQL_QUERY_ERROR;
                     else result = RESULT_STATE.OLDVERSION;
                 }
 				else result = RESULT_STATE.SQL_QUERY_ERROR;
@@ -66,7 +66,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			myParams[1].Value = inpVersionID;
 			try
 			{
-				object oResult = await _MicroCore.DBEngineMod.ExecuteProcedureNonQueryAsync(STOREPROC_CHECKISOBJECTVERSION, myParams);
+				await _MicroCore.DBEngineMod.ExecuteProcedureNonQueryAsync(STOREPROC_CHECKISOBJECTVERSION, myParams);
 				result = RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
@@ -74,7 +74,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 				_MicroCore.WriteError(e, 1);
 				if (e is SqlException)
 				{
-					if (((SqlException)e).Message.ToUpper() != SQLERROR_OLDVERSION_MESSAGE) result = RESULT_STATE.SQL_QUERY_ERROR;
+					if (e.Message.ToUpper() != SQLERROR_OLDVERSION_MESSAGE) result = RESULT_STATE.SQL_QUERY_ERROR;
 					else result = RESULT_STATE.OLDVERSION;
 				}
 				else result = RESULT_STATE.SQL_QUERY_ERROR;

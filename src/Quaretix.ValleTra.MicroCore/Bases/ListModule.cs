@@ -1,5 +1,4 @@
 using System.Collections;
-using Quaretix.ValleTra.MicroCore.Bases;
 
 namespace Quaretix.ValleTra.MicroCore.Bases
 {
@@ -16,10 +15,10 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		#endregion
 
 		#region Finding
-		public int ListCountItems(ArrayList inpLevelIDList, ref int outCount)
+		public int ListCountItems(ArrayList inpIDList, ref int outCount)
 		{
 			int result = 0;
-			outCount = inpLevelIDList.Count;
+			outCount = inpIDList.Count;
 			result = (int)RESULT_STATE.FINISHED;
 			return result;
 		}
@@ -30,15 +29,15 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			return result;
 		}
 
-		public int ListRead(ArrayList inpCompOfProductIDList, ref int outCompOfProductID)
+		public int ListRead(ArrayList inpIDList, ref int outID)
 		{
 			int result = 0;
 			// takes the next item off the list, 0 when the list is exhausted
-			outCompOfProductID = 0;
-			if (inpCompOfProductIDList.Count > 0)
+			outID = 0;
+			if (inpIDList.Count > 0)
 			{
-				outCompOfProductID = (int)inpCompOfProductIDList[0];
-				inpCompOfProductIDList.RemoveAt(0);
+				outID = (int)inpIDList[0];
+				inpIDList.RemoveAt(0);
 			}
 			result = (int)RESULT_STATE.FINISHED;
 			return result;
@@ -46,12 +45,12 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 		#endregion
 
 		#region Adding methods
-		public int ListAddList(ArrayList inpProductComponentIDList, ref ArrayList outProductComponentIDList)
+		public int ListAddList(ArrayList inpIDList, ref ArrayList outIDList)
 		{
 			int result = 0;
 			// adds the ids the output list does not hold yet
-			foreach (object id in inpProductComponentIDList)
-				if (!outProductComponentIDList.Contains(id)) outProductComponentIDList.Add(id);
+			foreach (object id in inpIDList)
+				if (!outIDList.Contains(id)) outIDList.Add(id);
 			result = (int)RESULT_STATE.FINISHED;
 			return result;
 		}
