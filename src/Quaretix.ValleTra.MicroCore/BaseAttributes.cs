@@ -68,9 +68,9 @@ namespace Quaretix.ValleTra.MicroCore
 		{
 		}
 
-		public BaseData(int Capacty)
+		public BaseData(int Capacity)
 		{
-			Data = new ObjectData(Capacty);
+			Data = new ObjectData(Capacity);
 		}
 	
 	}

@@ -68,7 +68,7 @@ namespace Quaretix.ValleTra.MicroCore
         }
         #endregion
 
-        #region error resporting
+        #region error reporting
         private string _LastError = string.Empty;
         private Exception _LastException = null;
         #endregion
