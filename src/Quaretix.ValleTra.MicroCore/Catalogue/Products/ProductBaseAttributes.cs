@@ -21,8 +21,8 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
         public int IDProductBase = int.MinValue;
         public string CatalogueNumber = string.Empty;
-        public short Type = (short)0;
-        public short Kind = (short)0;
+        public short Type = 0;
+        public short Kind = 0;
         public double Guarantee = 24;
         public double DeliveryTime = 7;
         public double PiecesInPackage = int.MinValue; //unit -  [ks]

@@ -146,7 +146,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
       sqlParams[0].Value = inpPropertyID;
 
     	try {
-        SqlDataReader sqlDataReader = (SqlDataReader)_MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
+        SqlDataReader sqlDataReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
         if (sqlDataReader.Read())
           outLangDependantID = sqlDataReader.GetInt32(2);
         sqlDataReader.Close();
@@ -235,7 +235,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
       sqlParams[0].Value = inpPropertyID;
 
     	try {
-        SqlDataReader sqlDataReader = (SqlDataReader)_MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
+        SqlDataReader sqlDataReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
         if (sqlDataReader.Read())
           outISObjectID = sqlDataReader.GetInt32(1);
         sqlDataReader.Close();
@@ -323,7 +323,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
       sqlParams[0].Value = inpPropertyID;
 
     	try {
-        SqlDataReader sqlDataReader = (SqlDataReader)_MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
+        SqlDataReader sqlDataReader = _MicroCore.DBEngineMod.ExecuteReader("sp_read_Property", sqlParams);
         if (sqlDataReader.Read())
           outPropertyBaseID = sqlDataReader.GetInt32(5);
         sqlDataReader.Close();
