@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using Quaretix.ValleTra.Misc.Logging;
@@ -50,7 +49,6 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
 
         public int ReadPriceListIDForAccountAndProduct(int inpAccountID, int inpProductID, ref int outPriceListID, ref short outPriceListType)
         {
-            ArrayList lAccountPriceListIDList = new ArrayList();
             int lResult = 0;
 
             SqlParameter[] lParameters = new SqlParameter[2];
