@@ -280,7 +280,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
         #region INTERNAL FUNCTIONS
 
         public RESULT_STATE ReadProductByCatalogueNumber(string inpCatalogueNumber,
-                                                         ref BaseData outAccountData,
+                                                         ref BaseData outProductData,
                                                          string ProcedureName)
         {
             RESULT_STATE lResult = RESULT_STATE.INITIALIZED;
@@ -296,9 +296,9 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 lReader = _MicroCore.DBEngineMod.ExecuteReader(ProcedureName, lParameters);
                 if (lReader.Read())
                 {
-                    lResult = AssignObjectSQLData(ref outAccountData, lReader);
+                    lResult = AssignObjectSQLData(ref outProductData, lReader);
                     if (lResult == RESULT_STATE.FINISHED)
-                        CreateColumnMapping(lReader, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+                        CreateColumnMapping(lReader, ref outProductData.Data.ColumnMapping, ProcedureName.ToLower());
                 }
                 else
                 {

@@ -198,7 +198,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
     public int ReadPropertyISObjectID(int inpPropertyID, ref int outISObjectID)
     {
       int ret = 0;
-      ret = GetPropertyISEntityID(inpPropertyID, ref outISObjectID);
+      ret = GetPropertyISObjectID(inpPropertyID, ref outISObjectID);
       return ret;
     }
 
@@ -227,7 +227,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
     /// reduced by more significant digit and finnaly in the bottom of cascade, all of them will start by 0.
     /// - 4 - operation has successfully completed.
     ///   </returns>
-    private int GetPropertyISEntityID(int inpPropertyID, ref int outISObjectID) {
+    private int GetPropertyISObjectID(int inpPropertyID, ref int outISObjectID) {
     	int ret = 0;
     	
     	SqlParameter[] sqlParams = new SqlParameter[1];
