@@ -40,14 +40,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
 
       try {
         outURLReferenceHolderID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_URLReferenceHolder", sqlParams);
-        ret = 4;
+        ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
         logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       };
 
       return ret;
@@ -98,14 +98,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
 
       try {
         _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_URLReferenceHolder", sqlParams);
-        ret = 4;
+        ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
         logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       };
 
       return ret;

@@ -51,14 +51,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       sqlParams[3] = new SqlParameter("@ID_URL_reference_holder", DbType.Int32); sqlParams[3].Value = inpURLReferenceHolderID;
       try {
         outURLReferenceID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_URLReference", sqlParams);
-        ret = 4;
+        ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
         logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       };
 
       return ret;
@@ -105,14 +105,14 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       sqlParams[3] = new SqlParameter("@ID_URL_reference", DbType.Int32); sqlParams[3].Value = inpURLReferenceID;
       try {
         outURLReferenceLangAttrsID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_URLReferenceLangAttrs", sqlParams);
-        ret = 4;
+        ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
         logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       };
 
       return ret;

@@ -67,7 +67,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
             try
             {
                 outPriceID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_Price", lParameters);
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -79,7 +79,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;
@@ -123,7 +123,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
                 if (lReader.Read())
                     outPriceValue = lReader.GetDouble(0);
                 lReader.Close();
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -135,7 +135,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;

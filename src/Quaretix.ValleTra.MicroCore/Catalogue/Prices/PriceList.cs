@@ -68,7 +68,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
                     outPriceListType = lReader.GetInt16(1);
                 }
                 lReader.Close();
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -80,7 +80,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Prices
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;

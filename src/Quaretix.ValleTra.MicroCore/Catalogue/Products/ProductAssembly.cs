@@ -62,7 +62,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 if (lReader.Read())
                     outProductAssemblyID = lReader.GetInt32(0);
                 lReader.Close();
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -74,7 +74,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;
@@ -104,7 +104,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 while (lReader.Read())
                     outCompOfProductIDList.Add(lReader.GetInt32(0));
                 lReader.Close();
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -116,7 +116,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;
@@ -146,7 +146,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 while (lReader.Read())
                     outComponentGroupIDList.Add(lReader.GetInt32(0));
                 lReader.Close();
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -158,7 +158,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;
@@ -225,7 +225,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
             try
             {
                 outProductAssemblyID = (int)_MicroCore.DBEngineMod.ExecuteScalar("sp_create_ProductAssembly", lParameters);
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -237,7 +237,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;
@@ -255,7 +255,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
             try
             {
                 _MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_ProductAssembly", lParameters);
-                lResult = 4;
+                lResult = (int)RESULT_STATE.FINISHED;
             }
             catch (Exception ex)
             {
@@ -267,7 +267,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
                 log.RequestType = LogRequestType.RT_Sys_Create;
                 _MicroCore.LogObjectMod.WriteMessage(log);
 
-                lResult = 1;
+                lResult = (int)RESULT_STATE.SQL_QUERY_ERROR;
             }
 
             return lResult;

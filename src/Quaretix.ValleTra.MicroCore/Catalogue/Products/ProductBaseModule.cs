@@ -49,7 +49,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				outProductBaseID = (int) _MicroCore.DBEngineMod.ExecuteScalar("sp_create_ProductBase", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -61,7 +61,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -105,7 +105,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_update_ProductBase", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -117,7 +117,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -143,7 +143,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_ProductBase", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -155,7 +155,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -191,7 +191,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				outProductBaseLangAttrsID = (int) _MicroCore.DBEngineMod.ExecuteScalar("sp_create_ProductBaseLangAttrs", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -203,7 +203,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -231,7 +231,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_ProductBaseLangAttrs", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -243,7 +243,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;

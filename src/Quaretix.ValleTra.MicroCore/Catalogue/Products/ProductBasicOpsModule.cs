@@ -82,7 +82,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				outProductID = (int) _MicroCore.DBEngineMod.ExecuteScalar ("sp_create_Product" , aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -94,7 +94,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -182,7 +182,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_update_Product", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -194,7 +194,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -217,7 +217,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			if (aAssemblyID != 0)
 				_MicroCore.Catalogue.Products.ProductAssembly.DeleteProductAssembly(aAssemblyID);
 			aErrorCode = DeleteProduct(inpProductID);
-			if (aErrorCode == 4)
+			if (aErrorCode == (int)RESULT_STATE.FINISHED)
 			{
 				_MicroCore.Catalogue.URLReferenceHolder.DeleteURLReferenceHolderData(aURLReferenceHolderID);
 				_MicroCore.Catalogue.Products.ProductBase.DeleteProductBaseData(aProductBaseID);
@@ -237,7 +237,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 			try 
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_delete_Product", aParams);
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
@@ -249,7 +249,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 				
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;

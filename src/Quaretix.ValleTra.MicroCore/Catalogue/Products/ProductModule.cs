@@ -189,12 +189,12 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 
             lResult = _MicroCore.Catalogue.Prices.Price.ReadPrice(inpCurrencyID, inpPriceListID, inpProductID, ref outPriceValue);
             // each chosen component adds the price of its product in the same currency and price list
-            while (lResult == 4 && inpCompOfProductChosenIDList.Count > 0)
+            while (lResult == (int)RESULT_STATE.FINISHED && inpCompOfProductChosenIDList.Count > 0)
             {
                 _MicroCore.Bases.List.ListRead(inpCompOfProductChosenIDList, ref lCompOfProductID);
                 lComponentPrice = 0;
                 lResult = _MicroCore.Catalogue.Products.Components.ComponentOfProduct.ReadCompOfProductProductID(lCompOfProductID, ref lComponentProductID);
-                if (lResult == 4)
+                if (lResult == (int)RESULT_STATE.FINISHED)
                     lResult = _MicroCore.Catalogue.Prices.Price.ReadPrice(inpCurrencyID, inpPriceListID, lComponentProductID, ref lComponentPrice);
                 AddTheReadPriceToTotalPrice(lComponentPrice, ref outPriceValue);
             } // while

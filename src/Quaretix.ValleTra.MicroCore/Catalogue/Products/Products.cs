@@ -49,7 +49,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 					if (aReader.Read())
 					{
 						outID = aReader.GetInt32(aReader.GetOrdinal(inpColumnName));
-						aErrorCode = 4;
+						aErrorCode = (int)RESULT_STATE.FINISHED;
 					}
 				}
 			}
@@ -63,7 +63,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
 				_MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
 
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;

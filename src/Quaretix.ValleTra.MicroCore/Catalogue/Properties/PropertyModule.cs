@@ -150,7 +150,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         if (sqlDataReader.Read())
           outLangDependantID = sqlDataReader.GetInt32(2);
         sqlDataReader.Close();
-    		ret = 4;
+    		ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source;
@@ -159,7 +159,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       }; 
 
     	return ret;
@@ -239,7 +239,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         if (sqlDataReader.Read())
           outISObjectID = sqlDataReader.GetInt32(1);
         sqlDataReader.Close();
-    		ret = 4;
+    		ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source;
@@ -248,7 +248,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       }; 
 
     	return ret;
@@ -327,7 +327,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         if (sqlDataReader.Read())
           outPropertyBaseID = sqlDataReader.GetInt32(5);
         sqlDataReader.Close();
-    		ret = 4;
+    		ret = (int)RESULT_STATE.FINISHED;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source;
@@ -336,7 +336,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
       }; 
 
     	return ret;

@@ -32,12 +32,12 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products.Components
 					while (aReader.Read())
 						outProductComponentIDList.Add(aReader.GetInt32(0));
 				}
-				aErrorCode = 4;
+				aErrorCode = (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
 				LogError(e);
-				aErrorCode = 1;
+				aErrorCode = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
 			return aErrorCode;
@@ -88,12 +88,12 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products.Components
 			try
 			{
 				outCompOfProductID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_ComponentOfProduct", aParams));
-				return 4;
+				return (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
 				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
-				return 1;
+				return (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 		}
 
@@ -108,12 +108,12 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products.Components
 			try
 			{
 				outProductID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_read_ComponentOfProductProductID", aParams));
-				return 4;
+				return (int)RESULT_STATE.FINISHED;
 			}
 			catch (Exception e)
 			{
 				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
-				return 1;
+				return (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 		}
 	}
