@@ -44,7 +44,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
-        logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
+        logMessageRequest.Priority = (int)TracePrior.TP_Normal; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
         ret = (int)RESULT_STATE.SQL_QUERY_ERROR;
@@ -102,7 +102,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue {
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
-        logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
+        logMessageRequest.Priority = (int)TracePrior.TP_Normal; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
         ret = (int)RESULT_STATE.SQL_QUERY_ERROR;

@@ -56,7 +56,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
@@ -112,7 +112,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
@@ -150,7 +150,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
@@ -198,7 +198,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
@@ -238,7 +238,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);

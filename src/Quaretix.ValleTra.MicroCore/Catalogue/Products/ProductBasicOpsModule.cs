@@ -89,7 +89,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
@@ -189,7 +189,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);
@@ -244,7 +244,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
                 _MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);

@@ -58,7 +58,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Products
 				MessageLogRequest aMessageLogRequest = new MessageLogRequest();
 				aMessageLogRequest.Description = e.Source;
 				aMessageLogRequest.Message = e.Message;
-				aMessageLogRequest.Priority = 1;
+				aMessageLogRequest.Priority = (int)TracePrior.TP_Normal;
 				aMessageLogRequest.LogFileID = LogFileIdentifier.FileErrorLog;
 				aMessageLogRequest.RequestType = LogRequestType.LogToFile;
 				_MicroCore.LogObjectMod.WriteMessage(aMessageLogRequest);

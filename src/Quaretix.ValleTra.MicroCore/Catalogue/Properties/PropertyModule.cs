@@ -155,7 +155,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source;
         logMessageRequest.Message = exc.Message;
-        logMessageRequest.Priority = 1;
+        logMessageRequest.Priority = (int)TracePrior.TP_Normal;
         logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
@@ -244,7 +244,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source;
         logMessageRequest.Message = exc.Message;
-        logMessageRequest.Priority = 1;
+        logMessageRequest.Priority = (int)TracePrior.TP_Normal;
         logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
@@ -332,7 +332,7 @@ namespace Quaretix.ValleTra.MicroCore.Catalogue.Properties {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source;
         logMessageRequest.Message = exc.Message;
-        logMessageRequest.Priority = 1;
+        logMessageRequest.Priority = (int)TracePrior.TP_Normal;
         logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
