@@ -70,7 +70,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Logging
         /// <returns></returns>
         private int UserLogoutLogEntry(int inpSessionID, ref LoggedRequest outLoggedRequest)
         {
-            int operationResult = 0;
+            int operationResult = (int)RESULT_STATE.INITIALIZED;
             return operationResult;
         }
 

@@ -393,7 +393,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		}
 		private int CheckRightsToFunctionClassSupplyRT(ref short outRightType)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			return result;
 		}
 
@@ -413,7 +413,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		{
 			RightsToISObject locRightsToISObject = new RightsToISObject();
 			int locRightsHolderID = 0;
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			
 			_MicroCore.Users.Rights.RightsHolder.ReadRightsHolderRightsToISObject(inpISObjectID, locRightsHolderID, ref locRightsToISObject);			
 			EvaluateAccountRight(inpRightType, locRightsToISObject, ref outResult);
@@ -425,7 +425,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		
 		private int EvaluateAccountRight(short inpRightType, RightsToISObject inpRightsToISObject, ref short outResult)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			
 			return result;
 		}
@@ -433,13 +433,13 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		private int CheckAccountGroupRight(int inpAccountID, int inpISObjectID, short inpRightType, ref short outResult)
 		{
 			ArrayList locAccountAccountGroupIDList = new ArrayList();
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			return result;
 		}
 
 		private int EvaluateAccountGroupRight(short inpRightType, RightsToISObject inpRightsToISObject, ref short outResult)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			
 			return result;
 		}
@@ -449,7 +449,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			int roleRightsHolderID = 0;
 			int accountRoleID = 0;
 			RightsToISObject locRightsToISObject = new RightsToISObject();
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			
 			_MicroCore.Users.Accounts.Role.ReadRoleRightsHolderID(accountRoleID, ref roleRightsHolderID);
 			_MicroCore.Users.Rights.RightsHolder.ReadRightsHolderRightsToISObject(inpISObjectID, roleRightsHolderID, ref locRightsToISObject);
@@ -461,7 +461,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 
 		private int EvaluateRoleRight(short inpRightType, RightsToISObject inpRightsToISObject, ref string outRefusalReason, ref short outResult)
 		{
-			int result = 0;			
+			int result = (int)RESULT_STATE.INITIALIZED;			
 			return result;
 		}
 		

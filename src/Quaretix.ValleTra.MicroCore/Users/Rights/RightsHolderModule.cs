@@ -62,21 +62,21 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		
 		public int AddRightsToISObjectToRightsHolder(int inpISObjectID, int inpRightsHolderID, RightsToISObject inpRightsToISObject, ref int outRightsToISObjectID)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			result = _MicroCore.Users.Rights.RightsToISObject.StoreRightsToISObject(inpISObjectID, inpRightsHolderID, inpRightsToISObject, ref outRightsToISObjectID);
 			return result;
 		}
 
 		public int ReadRightsHolderRightsToISObject(int inpISObjectID, int inpRightsHolderID, ref RightsToISObject outRightsToISObject)
 		{
-		    int result = 0;
+		    int result = (int)RESULT_STATE.INITIALIZED;
 			result = _MicroCore.Users.Rights.RightsToISObject.GetRightsToISObject(inpISObjectID, inpRightsHolderID, ref outRightsToISObject);
  			return result;
 		}
 	
 		public int UpdateRightsHolderRghtsToISObject(int inpISObjectID, int inpRightsHolderID, RightsToISObject inpRightsToISObject)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			result = _MicroCore.Users.Rights.RightsToISObject.UpdateRightsToISObject(inpISObjectID, inpRightsHolderID, inpRightsToISObject);
 
 			return result;
@@ -84,7 +84,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 
 		private int SplitRightsHolderData(RightsHolderData inpRightsHolderData, ref RightsHolderAttributes outRightsHolder)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			
 			return result;
 		}

@@ -65,7 +65,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		/// <returns>Operation result</returns>
 		public int StoreRightsToISObject(int inpISObjectID, int inpRightsHolderID, RightsToISObject inpRightsToISObject, ref int outRightsToISObjectID)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 
 			SqlParameter[] parameters = new SqlParameter[9];
 			parameters[0] = new SqlParameter("@EXECUTE", DbType.Int16);
@@ -89,7 +89,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			try
 			{
 				outRightsToISObjectID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_RightsToISObject", parameters));
-				result = 4;
+				result = (int)RESULT_STATE.FINISHED;
 			}
 			catch(Exception exc)
 			{
@@ -101,7 +101,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				logRequest.RequestType = LogRequestType.Message;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
                 
-				result = 1;
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
 		}
@@ -109,7 +109,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		public int GetRightsToISObject(int inpISObjectID, int inpRightsHolderID, 
 			ref RightsToISObject outRightsToISObject)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			SqlParameter[] parameters = new SqlParameter[2];
 			parameters[0] = new SqlParameter("@IDISObject", DbType.Int32);
 			parameters[0].Value = inpISObjectID;
@@ -121,7 +121,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				if (locReader.Read())
 					outRightsToISObject = ReadRightsToISObject(locReader);
 				locReader.Close();
-				result = 4;
+				result = (int)RESULT_STATE.FINISHED;
 			}
 			catch(Exception exc)
 			{
@@ -133,14 +133,14 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				logRequest.RequestType = LogRequestType.Message;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
 				
-				result = 1;
+				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
 		}
 		
 		public int UpdateRightsToISObject(int inpISObjectID, int inpRightsHolderID, RightsToISObject inpRightsToISObject)
 		{
-			int result = 0;
+			int result = (int)RESULT_STATE.INITIALIZED;
 			
 			SqlParameter[] parameters = new SqlParameter[9];
 			parameters[0] = new SqlParameter("@EXECUTE", DbType.Int16);
@@ -164,7 +164,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			try
 			{
 				_MicroCore.DBEngineMod.ExecuteProcedureNonQuery("sp_update_RightsToISObject", parameters);
-				result = 4;
+				result = (int)RESULT_STATE.FINISHED;
 			}
 			catch(Exception exc)
 			{
@@ -175,7 +175,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				logRequest.LogFileID = LogFileIdentifier.ZoneMicroCore; 
 				logRequest.RequestType = LogRequestType.Message;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
-                result = 1;
+                result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
 		}

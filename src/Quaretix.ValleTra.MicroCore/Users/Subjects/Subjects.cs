@@ -93,27 +93,27 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 
 		private int CreateAddressLogEntry(int inpAddressID, string inpRefusalReason, int inpSessionID, ref LoggedRequest outLoggedRequest)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 
 			return retVal;
 		}
 
 		private int CreateAddressSupplyFCID(ref int outFunctionClassID)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
 
 		private int UpdateAddressSupplyAI(ref string outAcceptInfo)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
 		private int UpdateAddressSupplyFCID(ref int outFunctionClassID)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
@@ -123,7 +123,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 			string inpRefusalReason,
 			ref LoggedRequest outLoggedRequest)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
@@ -133,19 +133,19 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 			string inpRefusalReason,
 			ref LoggedRequest outLoggedRequest)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
 		private int DeleteAddressSupplyFC(ref int outFunctionClassID)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
 		private int DeleteAddressSupplyAI(ref string outAcceptInfo)
 		{
-			int retVal = 0;
+			int retVal = (int)RESULT_STATE.INITIALIZED;
 			return retVal;
 		}
 
