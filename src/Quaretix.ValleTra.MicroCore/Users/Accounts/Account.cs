@@ -174,7 +174,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -223,7 +223,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 				catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -272,7 +272,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -311,7 +311,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
@@ -344,7 +344,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
@@ -396,7 +396,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -425,7 +425,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch (Exception e)
 			{
-				this._MicroCore.WriteError(e, 1);
+				this._MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				retVal = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 

@@ -55,7 +55,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 				logRequest = new MessageLogRequest();
 				logRequest.Description = err.Source;
 				logRequest.Message = err.Message;
-				logRequest.Priority = 1;
+				logRequest.Priority = (int)TracePrior.TP_Normal;
 				logRequest.LogFileID = LogFileIdentifier.LOGFILE_ERROR; // view on error log file
 				logRequest.RequestType = LogRequestType.ERROR;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
@@ -139,7 +139,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 				logRequest = new MessageLogRequest();
 				logRequest.Description = err.Source;
 				logRequest.Message = err.Message;
-				logRequest.Priority = 1;
+				logRequest.Priority = (int)TracePrior.TP_Normal;
 				logRequest.LogFileID = LogFileIdentifier.LOGFILE_ERROR;
 				logRequest.RequestType = LogRequestType.ERROR;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
@@ -174,7 +174,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 				logRequest = new MessageLogRequest();
 				logRequest.Description = err.Source;
 				logRequest.Message = err.Message;
-				logRequest.Priority = 1;
+				logRequest.Priority = (int)TracePrior.TP_Normal;
 				logRequest.LogFileID = LogFileIdentifier.LOGFILE_ERROR;
 				logRequest.RequestType = LogRequestType.ERROR;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
@@ -226,7 +226,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 				logRequest = new MessageLogRequest();
 				logRequest.Description = err.Source;
 				logRequest.Message = err.Message;
-				logRequest.Priority = 1;
+				logRequest.Priority = (int)TracePrior.TP_Normal;
 				logRequest.LogFileID = LogFileIdentifier.LOGFILE_ERROR;
 				logRequest.RequestType = LogRequestType.ERROR;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);

@@ -53,7 +53,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch(Exception err)
 			{
-				_MicroCore.WriteError(err, 1);
+				_MicroCore.WriteError(err, (int)TracePrior.TP_Normal);
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.SQL_QUERY_ERROR;
 			}
 
@@ -118,7 +118,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			}
 			catch(Exception err)
 			{
-				_MicroCore.WriteError(err, 1);
+				_MicroCore.WriteError(err, (int)TracePrior.TP_Normal);
 				microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.SQL_QUERY_ERROR;
 			}
 

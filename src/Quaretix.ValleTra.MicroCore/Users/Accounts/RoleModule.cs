@@ -54,7 +54,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 				logRequest = new MessageLogRequest();
 				logRequest.Description = err.Source;
 				logRequest.Message = err.Message;
-				logRequest.Priority = 1;
+				logRequest.Priority = (int)TracePrior.TP_Normal;
 				logRequest.LogFileID = LogFileIdentifier.LOGFILE_ERROR; // view on error log file
 				logRequest.RequestType = LogRequestType.ERROR;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);

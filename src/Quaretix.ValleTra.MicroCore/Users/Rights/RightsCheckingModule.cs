@@ -105,7 +105,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception exc)
 			{
-				_MicroCore.WriteError(exc, 1);
+				_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
@@ -147,7 +147,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception exc)
 			{
-				_MicroCore.WriteError(exc, 1);
+				_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
@@ -330,7 +330,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception exc)
 			{
-				_MicroCore.WriteError(exc, 1);
+				_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -385,7 +385,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				}
 				catch(Exception exc)
 				{
-					_MicroCore.WriteError(exc, 1);
+					_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);
 					result = RESULT_STATE.SQL_QUERY_ERROR;
 				}
 			}

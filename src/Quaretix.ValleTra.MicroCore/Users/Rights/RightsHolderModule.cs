@@ -33,7 +33,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception exc)
 			{
-				_MicroCore.WriteError(exc, 1);
+				_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 				_MicroCore.DBEngineMod.RollbackTransaction();
 			}
@@ -54,7 +54,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception exc)
 			{
-				_MicroCore.WriteError(exc, 1);				
+				_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);				
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
@@ -122,7 +122,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception exc)
 			{
-				_MicroCore.WriteError(exc, 1);
+				_MicroCore.WriteError(exc, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally

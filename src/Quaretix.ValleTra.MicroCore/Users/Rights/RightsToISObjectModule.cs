@@ -44,7 +44,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 			}
 			catch(Exception ex)
 			{
-				_MicroCore.WriteError(ex, 1);
+				_MicroCore.WriteError(ex, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -96,7 +96,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				MessageLogRequest logRequest = new MessageLogRequest();
 				logRequest.Description = exc.Source;
 				logRequest.Message = exc.Message;
-				logRequest.Priority = 1; 
+				logRequest.Priority = (int)TracePrior.TP_Normal; 
 				logRequest.LogFileID = LogFileIdentifier.ZoneMicroCore; 
 				logRequest.RequestType = LogRequestType.Message;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
@@ -128,7 +128,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				MessageLogRequest logRequest = new MessageLogRequest();
 				logRequest.Description = exc.Source;
 				logRequest.Message = exc.Message;
-				logRequest.Priority = 1; 
+				logRequest.Priority = (int)TracePrior.TP_Normal; 
 				logRequest.LogFileID = LogFileIdentifier.ZoneMicroCore; 
 				logRequest.RequestType = LogRequestType.Message;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);
@@ -171,7 +171,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 				MessageLogRequest logRequest = new MessageLogRequest();
 				logRequest.Description = exc.Source;
 				logRequest.Message = exc.Message;
-				logRequest.Priority = 1; 
+				logRequest.Priority = (int)TracePrior.TP_Normal; 
 				logRequest.LogFileID = LogFileIdentifier.ZoneMicroCore; 
 				logRequest.RequestType = LogRequestType.Message;
 				_MicroCore.LogObjectMod.WriteMessage(logRequest);

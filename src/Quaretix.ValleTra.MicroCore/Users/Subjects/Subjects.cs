@@ -245,7 +245,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 
 				loEvent.Description = loExc.Source;
 				loEvent.Message = loExc.Message;
-				loEvent.Priority = 1;
+				loEvent.Priority = (int)TracePrior.TP_Normal;
 				loEvent.LogFileID = Quaretix.ValleTra.Misc.Logging.LogFileIdentifier.Debug;
 				loEvent.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.BeginFunction;
 				_MicroCore.LogObjectMod.WriteMessage(loEvent);
