@@ -147,7 +147,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 
 		// =================================================================
 
-		private int AssignCurrencyToAccountRequest1()
+		private int AssignCurrencyToAccountRequest()
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
@@ -157,7 +157,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		// =================================================================
 		// changes ISObjects rights
 		//
-		private int UpdateAccountRightsToISObjectReq1()
+		private int UpdateAccountRightsToISObjectReq()
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
@@ -165,7 +165,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		}
 
 		// =================================================================
-		private int AddRightsToISObjectToAccountRequest1(int inpAccountID, int inpISObjectID, RightsToISObject inpRightsToISObject, int inpSessionID, ref string outAcceptInfo, ref string outRefusalReason, ref int outRightsToISObjectID)
+		private int AddRightsToISObjectToAccountRequest(int inpAccountID, int inpISObjectID, RightsToISObject inpRightsToISObject, int inpSessionID, ref string outAcceptInfo, ref string outRefusalReason, ref int outRightsToISObjectID)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
@@ -175,7 +175,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		// =================================================================
 		// assigns product to account as wished product
 		//
-		private int AssignProductToAccountAsWishedReq1()
+		private int AssignProductToAccountAsWishedReq()
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
@@ -196,7 +196,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
 			this.AssignDelMethodToAccountSupplyFCID(ref reqFunctionClassID);
-			this.AssignDelMethodToAccountSupplyRT1(ref reqRightType);
+			this.AssignDelMethodToAccountSupplyRT(ref reqRightType);
 
 			_MicroCore.Users.Rights.RightsChecking.CheckRights(reqFunctionClassID, reqISObjectID, reqRightType, inpSessionID, ref outRefusalReason, ref rightsGrantedResult);
 
@@ -225,7 +225,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		// =================================================================
 		// obtains rightType level 1
 		//
-		private int AssignDelMethodToAccountSupplyRT1(ref short outRightType)
+		private int AssignDelMethodToAccountSupplyRT(ref short outRightType)
 		{
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
