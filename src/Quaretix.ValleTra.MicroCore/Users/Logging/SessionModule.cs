@@ -52,7 +52,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Logging
         /// <returns></returns>
         public RESULT_STATE ReadSessionOwnerAccountID(int inpSessionID, ref int outAccountID)
         {
-            SessionAttributes _session = new SessionAttributes();
+            SessionAttributes session = new SessionAttributes();
             RESULT_STATE operationResult = RESULT_STATE.INITIALIZED;
 
             object o = _MicroCore.CacheMod.Get(CacheObjectTypes.MicroCoreSession, inpSessionID.ToString(), 0, 0, 0, 0, inpSessionID);
@@ -65,9 +65,9 @@ namespace Quaretix.ValleTra.MicroCore.Users.Logging
             }
             else
             {
-                operationResult = ReadSession(inpSessionID, ref _session);
+                operationResult = ReadSession(inpSessionID, ref session);
                 if (operationResult == RESULT_STATE.FINISHED)
-                    GetSessionOwnerAccountID(_session, out outAccountID);
+                    GetSessionOwnerAccountID(session, out outAccountID);
             }
 
             return operationResult;

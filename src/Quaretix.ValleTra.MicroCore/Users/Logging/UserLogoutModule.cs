@@ -23,13 +23,13 @@ namespace Quaretix.ValleTra.MicroCore.Users.Logging
         /// <returns></returns>
         public RESULT_STATE UserLogoutRequest(int inpSessionID)
         {
-            LoggedRequest _logRequest = default(LoggedRequest);
+            LoggedRequest logRequest = default(LoggedRequest);
             RESULT_STATE operationResult = RESULT_STATE.INITIALIZED;
 
             operationResult = UpdateSessionActiveFlag(inpSessionID);
 
-            UserLogoutLogEntry(inpSessionID, ref _logRequest);
-            _MicroCore.LoggedRequest.StoreLoggedRequestData(_logRequest);
+            UserLogoutLogEntry(inpSessionID, ref logRequest);
+            _MicroCore.LoggedRequest.StoreLoggedRequestData(logRequest);
 
             return operationResult;
 
