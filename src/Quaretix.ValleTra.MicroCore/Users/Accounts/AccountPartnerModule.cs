@@ -157,7 +157,6 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			short reqRightType = 0;
 			int reqFunctionClassID = (int)Quaretix.ValleTra.MicroCore.FunctionEnum.UNASSIGNED;
 			int reqISObjectID = 0;
-			AccountData reqErrAccount = new AccountData();
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
 			this.AddAccntingPeriodToPartnerSupplyFCID(ref reqFunctionClassID);

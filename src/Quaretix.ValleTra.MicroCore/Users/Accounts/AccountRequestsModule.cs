@@ -192,7 +192,6 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 			LoggedRequest logEntry = new LoggedRequest();
 			int reqISObjectID = 0;
 			short rightsGrantedResult = (short)Quaretix.ValleTra.MicroCore.EnumCheckResult.Failed;
-			AccountData reqErrAccount = new AccountData();
 			int microCoreResult = (int)Quaretix.ValleTra.MicroCore.RESULT_STATE.INITIALIZED;
 
 			this.AssignDelMethodToAccountSupplyFCID(ref reqFunctionClassID);

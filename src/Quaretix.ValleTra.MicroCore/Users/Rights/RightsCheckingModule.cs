@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.Collections;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.Misc.Cache;
 
@@ -161,9 +160,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 		
 		public RESULT_STATE CheckRights(int inpFunctionClassID, int inpISObjectID, short inpRightType, int inpSessionID, ref string outRefusalReason, ref short outResult)
 		{
-			string sessionData = string.Empty;
 			int accountID = 0;
-			string message = string.Empty;
 			RESULT_STATE result = RESULT_STATE.INITIALIZED;
 
 			result = _MicroCore.Users.Logging.Session.ReadSessionOwnerAccountID(inpSessionID, ref accountID);
@@ -266,8 +263,6 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 
 		public RESULT_STATE CheckRightsToISObject(int inpAccountID, int inpISObjectID, short inpRightType, ref string outRefusalReason, ref short outResult)
 		{
-			string functionClassData = string.Empty;
-			string message = string.Empty;
 			RESULT_STATE result = RESULT_STATE.INITIALIZED;
 
 			result = ExecCheckRights(inpAccountID, inpISObjectID, 0, inpRightType, ref outResult, 0);
@@ -432,7 +427,6 @@ namespace Quaretix.ValleTra.MicroCore.Users.Rights
 
 		private int CheckAccountGroupRight(int inpAccountID, int inpISObjectID, short inpRightType, ref short outResult)
 		{
-			ArrayList locAccountAccountGroupIDList = new ArrayList();
 			int result = (int)RESULT_STATE.INITIALIZED;
 			return result;
 		}
