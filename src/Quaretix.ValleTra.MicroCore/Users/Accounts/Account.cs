@@ -61,7 +61,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		public string RegistrationDomain = String.Empty;                /// on which domain account was registered
 		public string RegistrationIPAddress = String.Empty;             /// IP adress of computer wher account was registered
 
-		public Int16 PointsAccountDisabled = (Int16)0;                  /// disables accounting in points
+		public Int16 PointsAccountDisabled = 0;                         /// disables accounting in points
 
 		public string Text1 = string.Empty;                             /// several helper text fields
 		public string Text2 = string.Empty;
@@ -469,7 +469,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Accounts
 		}
 
 		public int IDAccountGroup = Int32.MinValue;         /// unique key
-		public Int16 Type = (Int16)2;                       /// must be types of AccountGroupModule
+		public Int16 Type = 2;                              /// must be types of AccountGroupModule
 		public int IDRightsHolder = Int32.MinValue;         /// key referencing a rightsholder
 		public int IDPriceList = Int32.MinValue;            /// key referencing a marketing campaign
 	}

@@ -50,7 +50,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 		public string CompanyID = String.Empty;
 		public string TaxID = String.Empty;
 		public bool TaxPayer = false;
-		public Int16 TaxPayerVerification = (Int16)0;
+		public Int16 TaxPayerVerification = 0;
 		public DateTime TaxPayerVerifiedOn = DBEngine.DATETIME_NULL_VALUE;
 		public string TaxIDVerificationCode = String.Empty;
 
@@ -359,7 +359,7 @@ namespace Quaretix.ValleTra.MicroCore.Users.Subjects
 		public string VerifiedTaxID = String.Empty;
 		public int IDFirmAddress = Int32.MinValue; /// key referencing address
 		public bool TaxPayer = true;
-		public Int16 TaxPayerVerification = (Int16)0;
+		public Int16 TaxPayerVerification = 0;
 		public DateTime TaxPayerVerifiedOn = DBEngine.DATETIME_NULL_VALUE;
 		public string TaxIDVerificationCode = String.Empty;
 	}
