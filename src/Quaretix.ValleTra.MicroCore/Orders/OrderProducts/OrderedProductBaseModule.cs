@@ -27,7 +27,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
     /// 9 - if operation with same values already exist;
     /// </returns>
     public int StoreOrderedProductBaseData(OrderedProductBaseData inpOrderedProductBaseData, ref int outOrderedProductBaseID) {
-      int ret = 0;
+      int ret = MicroCoreErrors.ferrDBRecord;
       OrderedProductBaseAttributes orderedProductBase = new OrderedProductBaseAttributes();
 
       SplitOrderedProductBaseData(inpOrderedProductBaseData, ref orderedProductBase);
@@ -57,7 +57,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
     ///   </returns>
     private int StoreOrderedProductBase(OrderedProductBaseAttributes inpOrderedProductBase, ref int outOrderedProductBaseID) {
 
-      int ret = 0;
+      int ret = MicroCoreErrors.ferrDBRecord;
 
       SqlParameter[] sqlParams = new SqlParameter[10];
       sqlParams[0] = new SqlParameter("@VAT_rate", DbType.Double); sqlParams[0].Value = inpOrderedProductBase.VATRate;
@@ -72,14 +72,14 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
       sqlParams[9] = new SqlParameter("@ID_storeroom", DbType.Int32); sqlParams[9].Value = inpOrderedProductBase.IDStoreroom;
       try {
         outOrderedProductBaseID = Convert.ToInt32(_MicroCore.DBEngineMod.ExecuteScalar("sp_create_OrderedProductBase", sqlParams));
-        ret = 4;
+        ret = MicroCoreErrors.ferrOk;
       } catch (Exception exc) {
         MessageLogRequest logMessageRequest = new MessageLogRequest();
         logMessageRequest.Description = exc.Source; logMessageRequest.Message = exc.Message;
         logMessageRequest.Priority = 1; logMessageRequest.LogFileID = LogFileIdentifier.MicroCoreLog;
         logMessageRequest.RequestType = LogRequestType.MessageLogRequest;
         _MicroCore.LogObjectMod.WriteMessage(logMessageRequest);
-        ret = 1;
+        ret = MicroCoreErrors.ferrDBException;
       };
 
       return ret;
@@ -98,7 +98,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders.OrderProducts {
     /// 9 - if operation with same values already exist;
     /// </returns>
     private int SplitOrderedProductBaseData(OrderedProductBaseData inpOrderedProductBaseData, ref OrderedProductBaseAttributes outOrderedProductBase) {
-      int ret = 0;
+      int ret = MicroCoreErrors.ferrDBRecord;
       outOrderedProductBase = inpOrderedProductBaseData.OrderedProductBase;
       return ret;
     }
