@@ -30,12 +30,12 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 		/// </summary>
 		/// <param name="inpVarSymbol">Optional parameter</param>
 		/// <param name="inpPaymentID">Optional parameter</param>
-		/// <param name="outAccountData">Account data</param>
+		/// <param name="outPaymentData">Payment data</param>
 		/// <param name="ProcedureName">Stored procedure name</param>
 		/// <returns>Result state of method</returns>
 		public RESULT_STATE ReadOrderPaymentByVarSymbol(string inpVarSymbol,
 		                                                int inpPaymentID,
-		                                                ref BaseData outAccountData,
+		                                                ref BaseData outPaymentData,
 		                                                string ProcedureName)
 		{
 			RESULT_STATE rtRes = RESULT_STATE.INITIALIZED;
@@ -55,8 +55,8 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 				SqlDR = _MicroCore.DBEngineMod.ExecuteReader(ProcedureName, SqlParams);
 				if (SqlDR.Read())
 				{
-					rtRes = AssignObjectSQLData(ref outAccountData, SqlDR);
-					if (rtRes == RESULT_STATE.FINISHED) CreateColumnMapping(SqlDR, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+					rtRes = AssignObjectSQLData(ref outPaymentData, SqlDR);
+					if (rtRes == RESULT_STATE.FINISHED) CreateColumnMapping(SqlDR, ref outPaymentData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{
@@ -82,13 +82,13 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 		/// <param name="inpTransactionId">Optional parameter</param>
 		/// <param name="inpVarSymbol">Optional parameter</param>
 		/// <param name="inpPaymentID">Optional parameter</param>
-		/// <param name="outAccountData">Account data</param>
+		/// <param name="outPaymentData">Payment data</param>
 		/// <param name="ProcedureName">Stored procedure name</param>
 		/// <returns>Result state of method</returns>
 		public RESULT_STATE ReadOrderPaymentByTransactionId(string inpTransactionId,
 		                                                    string inpVarSymbol,
 		                                                    int inpPaymentID,
-		                                                    ref BaseData outAccountData,
+		                                                    ref BaseData outPaymentData,
 		                                                    string ProcedureName)
 		{
 			RESULT_STATE rtRes = RESULT_STATE.INITIALIZED;
@@ -110,8 +110,8 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 				SqlDR = _MicroCore.DBEngineMod.ExecuteReader(ProcedureName, SqlParams);
 				if (SqlDR.Read())
 				{
-					rtRes = AssignObjectSQLData(ref outAccountData, SqlDR);
-					if (rtRes == RESULT_STATE.FINISHED) CreateColumnMapping(SqlDR, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+					rtRes = AssignObjectSQLData(ref outPaymentData, SqlDR);
+					if (rtRes == RESULT_STATE.FINISHED) CreateColumnMapping(SqlDR, ref outPaymentData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{
@@ -352,14 +352,14 @@ namespace Quaretix.ValleTra.MicroCore.Orders
 		/// </summary>
 		/// <param name="idPersonalDataholder">PersonalDataHolder ID</param>
 		/// <param name="group">The user Group of accounts to rerieve</param>
-		/// <param name="outAccountData">Out object BaseData</param>
+		/// <param name="outOrderData">Out object BaseData</param>
 		/// <param name="ProcedureName">Name of stored procedure</param>
 		/// <param name="useEncryption">Whether we're using encryption of any kind</param>
 		/// <param name="keyName">Certificate alias</param>
 		/// <returns>Result state of method</returns>
 		public RESULT_STATE ReadOrderByPersonalDataHolder(int idPersonalDataholder, 
 			                                              int group, 
-                                                          ref BaseData outAccountData,
+                                                          ref BaseData outOrderData,
 		                                                  string ProcedureName,
                                                           bool useEncryption,
 		                                                  string keyName)
@@ -383,8 +383,8 @@ namespace Quaretix.ValleTra.MicroCore.Orders
                 SqlDR = _MicroCore.DBEngineMod.ExecuteReaderTypedParams(ProcedureName, CommandType.StoredProcedure, ProcedureName, SqlParams);
 				if (SqlDR.Read())
 				{
-					rtRes = AssignObjectSQLData(ref outAccountData, SqlDR);
-					if (rtRes == RESULT_STATE.FINISHED) CreateColumnMapping(SqlDR, ref outAccountData.Data.ColumnMapping, ProcedureName.ToLower());
+					rtRes = AssignObjectSQLData(ref outOrderData, SqlDR);
+					if (rtRes == RESULT_STATE.FINISHED) CreateColumnMapping(SqlDR, ref outOrderData.Data.ColumnMapping, ProcedureName.ToLower());
 				}
 				else
 				{
