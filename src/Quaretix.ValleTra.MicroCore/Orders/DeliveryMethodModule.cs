@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 
 using Quaretix.ValleTra.MicroCore.Bases;
-using Quaretix.ValleTra.MicroCore;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

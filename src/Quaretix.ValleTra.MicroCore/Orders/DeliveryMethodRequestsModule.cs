@@ -1,6 +1,3 @@
-using Quaretix.ValleTra.DatabaseLayer;
-using Quaretix.ValleTra.MicroCore.Bases;
-
 namespace Quaretix.ValleTra.MicroCore.Orders
 {
     public class DeliveryMethodRequestsModule : BaseModule

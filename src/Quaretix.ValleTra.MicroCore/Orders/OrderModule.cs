@@ -3,9 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using Quaretix.ValleTra.MicroCore.Bases;
-using Quaretix.ValleTra.MicroCore.Orders;
-using Quaretix.ValleTra.MicroCore;
-using Quaretix.ValleTra.DatabaseLayer;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

@@ -1,9 +1,4 @@
-using System.Data.SqlClient;
-
-using Quaretix.ValleTra.Misc.Logging;
-using Quaretix.ValleTra.MicroCore.Bases;
 using Quaretix.ValleTra.MicroCore.Orders.OrderProducts;
-using Quaretix.ValleTra.MicroCore;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

@@ -1,7 +1,4 @@
-using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
-using Quaretix.ValleTra.Misc;
-using Quaretix.ValleTra.MicroCore.Catalogue.Products;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

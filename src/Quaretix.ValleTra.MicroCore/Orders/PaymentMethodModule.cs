@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Quaretix.ValleTra.Misc.Logging;
-using Quaretix.ValleTra.DatabaseLayer;
 
 namespace Quaretix.ValleTra.MicroCore.Orders
 {

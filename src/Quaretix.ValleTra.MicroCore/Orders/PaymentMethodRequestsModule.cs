@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using Quaretix.ValleTra.DatabaseLayer;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Users.Rights;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Data;
-using Quaretix.ValleTra.DatabaseLayer;
 using Quaretix.ValleTra.Misc.Logging;
 using Quaretix.ValleTra.MicroCore.Catalogue.Products;
 
