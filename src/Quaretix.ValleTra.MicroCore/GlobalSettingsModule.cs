@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Data;
 using Quaretix.ValleTra.Misc.Cache;
+using Quaretix.ValleTra.Misc.Logging;
 
 namespace Quaretix.ValleTra.MicroCore
 {
@@ -55,7 +56,7 @@ namespace Quaretix.ValleTra.MicroCore
 			}
 			catch (Exception excp)
 			{
-				_MicroCore.WriteError(excp, 1);
+				_MicroCore.WriteError(excp, (int)TracePrior.TP_Normal);
 				m_Result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -100,7 +101,7 @@ namespace Quaretix.ValleTra.MicroCore
 			}
 			catch (Exception excp)
 			{
-				_MicroCore.WriteError(excp, 1);
+				_MicroCore.WriteError(excp, (int)TracePrior.TP_Normal);
 				m_Result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -147,7 +148,7 @@ namespace Quaretix.ValleTra.MicroCore
 			}
 			catch (Exception excp)
 			{
-				_MicroCore.WriteError(excp, 1);
+				_MicroCore.WriteError(excp, (int)TracePrior.TP_Normal);
 				m_Result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally

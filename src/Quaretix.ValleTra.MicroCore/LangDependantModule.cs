@@ -46,7 +46,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)Quaretix.ValleTra.Misc.Logging.TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -90,7 +90,7 @@ namespace Quaretix.ValleTra.MicroCore
         
 				logEntry.Description = e.Source;
 				logEntry.Message = e.Message;
-				logEntry.Priority = 1;
+				logEntry.Priority = (int)Quaretix.ValleTra.Misc.Logging.TracePrior.TP_Normal;
 				logEntry.LogFileID = Quaretix.ValleTra.Misc.Logging.LogFileIdentifier.DATABASELAYER;
 				logEntry.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.REQUEST_AND_SYSTEM;
 				_MicroCore.LogObjectMod.WriteMessage(logEntry);
@@ -160,7 +160,7 @@ namespace Quaretix.ValleTra.MicroCore
         
 				logEntry.Description = e.Source;
 				logEntry.Message = e.Message;
-				logEntry.Priority = 1;
+				logEntry.Priority = (int)Quaretix.ValleTra.Misc.Logging.TracePrior.TP_Normal;
 				logEntry.LogFileID = Quaretix.ValleTra.Misc.Logging.LogFileIdentifier.DATABASELAYER;
 				logEntry.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.REQUEST_AND_SYSTEM;
 				_MicroCore.LogObjectMod.WriteMessage(logEntry);
@@ -216,7 +216,7 @@ namespace Quaretix.ValleTra.MicroCore
         
 				logEntry.Description = e.Source;
 				logEntry.Message = e.Message;
-				logEntry.Priority = 1;
+				logEntry.Priority = (int)Quaretix.ValleTra.Misc.Logging.TracePrior.TP_Normal;
 				logEntry.LogFileID = Quaretix.ValleTra.Misc.Logging.LogFileIdentifier.DATABASELAYER;
 				logEntry.RequestType = Quaretix.ValleTra.Misc.Logging.LogRequestType.REQUEST_AND_SYSTEM;
 				_MicroCore.LogObjectMod.WriteMessage(logEntry);

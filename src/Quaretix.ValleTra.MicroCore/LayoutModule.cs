@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 
 using Quaretix.ValleTra.MicroCore.Bases;
+using Quaretix.ValleTra.Misc.Logging;
 
 namespace Quaretix.ValleTra.MicroCore 
 {
@@ -45,7 +46,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -87,7 +88,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -130,7 +131,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -172,7 +173,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -216,7 +217,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -259,7 +260,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally
@@ -300,7 +301,7 @@ namespace Quaretix.ValleTra.MicroCore
             }
             catch (Exception e)
             {
-                _MicroCore.WriteError(e, 1);
+                _MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 rState = RESULT_STATE.SQL_QUERY_ERROR;
             }
             finally

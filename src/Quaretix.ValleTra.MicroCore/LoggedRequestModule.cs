@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 
 using Quaretix.ValleTra.MicroCore.Bases;
+using Quaretix.ValleTra.Misc.Logging;
 
 namespace Quaretix.ValleTra.MicroCore 
 {
@@ -52,7 +53,7 @@ namespace Quaretix.ValleTra.MicroCore
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				result = (int)RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;

@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Threading.Tasks;
 using Quaretix.ValleTra.DatabaseLayer;
 using Quaretix.ValleTra.BusinessLayer.BusinessConfig;
+using Quaretix.ValleTra.Misc.Logging;
 
 
 namespace Quaretix.ValleTra.MicroCore.Bases
@@ -45,7 +46,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
                 if (e is SqlException) 
                 { 
                     if (e.Message.ToUpper() != SQLERROR_OLDVERSION_MESSAGE) result = RESULT_STATE.SQL_QUERY_ERROR;
@@ -71,7 +72,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				if (e is SqlException)
 				{
 					if (e.Message.ToUpper() != SQLERROR_OLDVERSION_MESSAGE) result = RESULT_STATE.SQL_QUERY_ERROR;
@@ -129,7 +130,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			return result;
@@ -206,7 +207,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
@@ -247,7 +248,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Data;
+using Quaretix.ValleTra.Misc.Logging;
 
 namespace Quaretix.ValleTra.MicroCore.Bases
 {
@@ -50,7 +51,7 @@ namespace Quaretix.ValleTra.MicroCore.Bases
 			}
 			catch (Exception e)
 			{
-				_MicroCore.WriteError(e, 1);
+				_MicroCore.WriteError(e, (int)TracePrior.TP_Normal);
 				result = RESULT_STATE.SQL_QUERY_ERROR;
 			}
 			finally
