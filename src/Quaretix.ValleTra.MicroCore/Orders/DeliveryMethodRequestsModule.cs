@@ -18,7 +18,7 @@ namespace Quaretix.ValleTra.MicroCore.Orders
         /// that allows the delivery to the country.
         /// </summary>
         /// <returns>Returns result state of method.</returns>
-        private int AddPostageIntervalLumpPriceToCountryR()
+        private int AddPostageIntervalLumpPriceToCountryReq()
         {
             int rtRes = (int)ReturnStates.INITIALIZED;
 
